@@ -1,0 +1,51 @@
+using System;
+using System.Threading;
+using System.Collections.Generic;
+
+namespace Firefly.Threading.Collections
+{
+    /// <summary>
+    /// Reusable objects kept per thread. An item returned on one thread is only handed out again on
+    /// that same thread.
+    /// </summary>
+    public class PerThreadPool<T> where T : class
+    {
+        private Dictionary<Thread, Queue<T>> _items;
+        private Function<T> _initializer;
+
+        public PerThreadPool(Function<T> initializer, int threadCapacity) 
+        {
+            if (initializer == null)
+                throw new ArgumentNullException("initializer");
+
+            _initializer = initializer;
+
+            // threadCapacity only presizes the dictionary.
+            _items = new Dictionary<Thread, Queue<T>>(threadCapacity);
+        }
+
+        public T Get() 
+        {
+            if (!_items.ContainsKey(Thread.CurrentThread)) {
+                _items[Thread.CurrentThread] = new Queue<T>();
+            }
+
+            Queue<T> queue = _items[Thread.CurrentThread];
+
+            // An empty queue creates a fresh item instead of blocking, so the pool never limits
+            // how many items exist.
+            if (queue.Count == 0) {
+                return _initializer.Invoke();
+            }
+            return queue.Dequeue();
+        }
+
+        public void Return(T item) 
+        {
+            if (!_items.ContainsKey(Thread.CurrentThread)) {
+                _items[Thread.CurrentThread] = new Queue<T>();
+            }
+            _items[Thread.CurrentThread].Enqueue(item);
+        }
+    }
+}

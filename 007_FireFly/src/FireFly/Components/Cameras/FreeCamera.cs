@@ -1,0 +1,20 @@
+using Firefly.Logging;
+using Firefly.Scene;
+using Firefly.Geometry;
+using Firefly.Geometry.Fireflex;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Firefly.Components.Cameras
+{
+    /// <summary>
+    /// Uses the CameraBase defaults unchanged. The game must not be null.
+    /// </summary>
+    public class FreeCamera : CameraBase
+    {
+        public FreeCamera(Game game)
+        {
+            Initialize(game);
+        }
+    }
+}
