@@ -1,0 +1,43 @@
+using System;
+using System.Net;
+using Firefly.ExtensionMethods;
+using Microsoft.Xna.Framework;
+
+namespace Firefly.Examples
+{
+    /// <summary>
+    /// One routine per library; the first argument picks it.
+    /// </summary>
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : string.Empty)
+            {
+                case "extensions": Extensions(); return 0;
+                default:
+                    Console.WriteLine("usage: Examples.exe extensions");
+                    return 1;
+            }
+        }
+
+        static void Extensions()
+        {
+            Console.WriteLine("0x01020304.ConvertEndian() = 0x{0:X8}", 0x01020304.ConvertEndian());
+            Console.WriteLine("1.5f.ConvertEndian() bits = {0}", BitConverter.ToString(BitConverter.GetBytes(1.5f.ConvertEndian())));
+
+            IPAddress address = IPAddress.Parse("10.0.0.42");
+            byte[] network = address.ToNetworkOrderByteArray();
+            Console.WriteLine("{0} in network order = {1}, back = {2}", address, BitConverter.ToString(network), network.NetworkOrderToIpAddress());
+
+            Console.WriteLine("\"0aFF\".ToHexByteArray() = {0}", BitConverter.ToString("0aFF".ToHexByteArray()));
+            byte[] text = "Firefly".SerializeBigEndian();
+            Console.WriteLine("\"Firefly\" as UTF-16 big-endian = {0}, back = {1}", BitConverter.ToString(text), text.BigEndianByteBlockToLittleEndianString());
+
+            Vector3 parsed = Vector3.Zero.Parse("1,2,3");
+            Console.WriteLine("Parse(\"1,2,3\") = {0}, Inverse = {1}", parsed, parsed.Inverse());
+            Console.WriteLine("Direction (0,0,0) -> (3,0,4) = {0}", Vector3.Zero.GetDirection(new Vector3(3, 0, 4)));
+            Console.WriteLine("Yaw of half pi as a quaternion's X,Y,Z = {0}", new Vector3(MathHelper.PiOver2, 0, 0).ToRotation().ToVector3());
+        }
+    }
+}
