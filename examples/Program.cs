@@ -1,5 +1,7 @@
 using System;
 using System.Net;
+using System.Windows.Forms;
+using Firefly.CrashReporting;
 using Firefly.ExtensionMethods;
 using Microsoft.Xna.Framework;
 
@@ -15,8 +17,9 @@ namespace Firefly.Examples
             switch (args.Length > 0 ? args[0] : string.Empty)
             {
                 case "extensions": Extensions(); return 0;
+                case "crash": Crash(); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe extensions");
+                    Console.WriteLine("usage: Examples.exe extensions|crash");
                     return 1;
             }
         }
@@ -38,6 +41,17 @@ namespace Firefly.Examples
             Console.WriteLine("Parse(\"1,2,3\") = {0}, Inverse = {1}", parsed, parsed.Inverse());
             Console.WriteLine("Direction (0,0,0) -> (3,0,4) = {0}", Vector3.Zero.GetDirection(new Vector3(3, 0, 4)));
             Console.WriteLine("Yaw of half pi as a quaternion's X,Y,Z = {0}", new Vector3(MathHelper.PiOver2, 0, 0).ToRotation().ToVector3());
+        }
+    
+        static void Crash()
+        {
+            CrashHandler.Start();
+            Form window = new Form { Text = "Crash example" };
+            // Thrown in an event on the Windows Forms thread: the handler writes the report and shows the dialog.
+            window.Paint += (sender, e) => { throw new InvalidOperationException("Thrown by the crash example"); };
+            Application.Run(window);
+            Console.WriteLine("Reports are in {0}", System.IO.Path.Combine(
+                Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), Application.ProductName + " CrashReports"));
         }
     }
 }

@@ -101,6 +101,7 @@ namespace Firefly.CrashReporting
                 if (!_errorDirectory.Exists)
                 {
                     _errorDirectory.Create();
+                    _errorDirectory.Refresh();
                 }
 
                 // Resets the folder's attributes (such as read-only or hidden) on every access,
