@@ -3,6 +3,7 @@ using System.Net;
 using System.Windows.Forms;
 using Firefly.CrashReporting;
 using Firefly.ExtensionMethods;
+using Firefly.Networking.Serialization;
 using Microsoft.Xna.Framework;
 
 namespace Firefly.Examples
@@ -18,8 +19,9 @@ namespace Firefly.Examples
             {
                 case "extensions": Extensions(); return 0;
                 case "crash": Crash(); return 0;
+                case "networking": Networking(); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe extensions|crash");
+                    Console.WriteLine("usage: Examples.exe extensions|crash|networking");
                     return 1;
             }
         }
@@ -52,6 +54,43 @@ namespace Firefly.Examples
             Application.Run(window);
             Console.WriteLine("Reports are in {0}", System.IO.Path.Combine(
                 Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), Application.ProductName + " CrashReports"));
+        }
+    
+        static void Networking()
+        {
+            const ushort port = 47011;
+            int arrived = 0;
+            using (Firefly.Networking.UdpClient client = new Firefly.Networking.UdpClient(port, 8))
+            {
+                client.DataReceived += (sender, e) =>
+                {
+                    Console.WriteLine("received {0} bytes: {1}", e.Buffer.Length, BitConverter.ToString(e.Buffer));
+                    System.Threading.Interlocked.Increment(ref arrived);
+                };
+                client.Start();
+                IPEndPoint self = new IPEndPoint(IPAddress.Loopback, port);
+                client.Send(new byte[] { 1, 2, 3, 4 }, self);
+                client.Send(System.Text.Encoding.ASCII.GetBytes("hello"), self);
+                for (int wait = 0; arrived < 2 && wait < 500; wait++)
+                    System.Threading.Thread.Sleep(10);
+                client.Stop();
+                Console.WriteLine("buffers available {0}, used {1}", client.AvailableBufferCount, client.UsedBufferCount);
+            }
+
+            ByteArrayBuilder builder = new ByteArrayBuilder();
+            builder.Append(42);
+            builder.Append("Firefly");
+            builder.Append(3.5f);
+            builder.Append(true);
+            Console.WriteLine("serialized: {0}", builder);
+
+            ByteArrayDeserializer reader = new ByteArrayDeserializer(builder.ToByteArray());
+            int number; string text; float single; bool flag;
+            reader.Deserialize(out number);
+            reader.Deserialize(out text);
+            reader.Deserialize(out single);
+            reader.Deserialize(out flag);
+            Console.WriteLine("read back: {0}, {1}, {2}, {3}", number, text, single, flag);
         }
     }
 }
