@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Firefly.CrashReporting;
 using Firefly.ExtensionMethods;
 using Firefly.Networking.Serialization;
+using Firefly.Threading;
 using Microsoft.Xna.Framework;
 
 namespace Firefly.Examples
@@ -20,8 +21,9 @@ namespace Firefly.Examples
                 case "extensions": Extensions(); return 0;
                 case "crash": Crash(); return 0;
                 case "networking": Networking(); return 0;
+                case "threading": Threading(); return 0;
                 default:
-                    Console.WriteLine("usage: Examples.exe extensions|crash|networking");
+                    Console.WriteLine("usage: Examples.exe extensions|crash|networking|threading");
                     return 1;
             }
         }
@@ -91,6 +93,56 @@ namespace Firefly.Examples
             reader.Deserialize(out single);
             reader.Deserialize(out flag);
             Console.WriteLine("read back: {0}, {1}, {2}, {3}", number, text, single, flag);
+        }
+    
+        static void Threading()
+        {
+            TaskManager.Initialize(2);
+            Console.WriteLine("main thread {0}", System.Threading.Thread.CurrentThread.ManagedThreadId);
+
+            int[] squares = new int[8];
+            Task[] tasks = new Task[4];
+            for (int n = 0; n < tasks.Length; n++)
+            {
+                int first = n * 2;
+                tasks[n] = Parallel.DoWork(() =>
+                {
+                    squares[first] = first * first;
+                    squares[first + 1] = (first + 1) * (first + 1);
+                    Console.WriteLine("task for {0} and {1} ran on thread {2}", first, first + 1, System.Threading.Thread.CurrentThread.ManagedThreadId);
+                });
+            }
+            foreach (Task task in tasks)
+                task.Wait();
+            Console.WriteLine("squares: {0}", string.Join(", ", squares));
+
+            Future<long> sum = Parallel.DoWork<long>(() =>
+            {
+                long total = 0;
+                for (int i = 1; i <= 1000; i++)
+                    total += i;
+                return total;
+            });
+            Console.WriteLine("future: sum of 1..1000 = {0}", sum.Result);
+
+            long[] cubes = new long[10];
+            System.Collections.Generic.Dictionary<int, int> perThread = new System.Collections.Generic.Dictionary<int, int>();
+            Parallel.For(0, cubes.Length, i =>
+            {
+                cubes[i] = (long)i * i * i;
+                lock (perThread)
+                {
+                    int id = System.Threading.Thread.CurrentThread.ManagedThreadId, count;
+                    perThread.TryGetValue(id, out count);
+                    perThread[id] = count + 1;
+                }
+            });
+            Console.WriteLine("parallel for cubes: {0}", string.Join(", ", cubes));
+            foreach (System.Collections.Generic.KeyValuePair<int, int> entry in perThread)
+                Console.WriteLine("  thread {0} ran {1} iterations", entry.Key, entry.Value);
+
+            TaskManager.Stop(true);
+            Console.WriteLine("pool stopped");
         }
     }
 }

@@ -111,8 +111,9 @@ namespace Firefly.Threading {
 
 			Action call = delegate() {
 				// Every replica stops once the shared counter reaches endExclusive.
-				while (Interlocked.Increment(ref i) < endExclusive) {
-					action.Invoke(i);
+				int index;
+				while ((index = Interlocked.Increment(ref i)) < endExclusive) {
+					action.Invoke(index);
 				}
 			};
 
@@ -132,8 +133,9 @@ namespace Firefly.Threading {
 			Action call = delegate() {
 				// After Stop, each replica quits at its next check. Calls already running still
 				// finish.
-				while (Interlocked.Increment(ref i) < endExclusive && !state.IsStopped) {
-					action.Invoke(i, state);
+				int index;
+				while ((index = Interlocked.Increment(ref i)) < endExclusive && !state.IsStopped) {
+					action.Invoke(index, state);
 				}
 			};
 
@@ -150,8 +152,9 @@ namespace Firefly.Threading {
 			var state = new ParallelState<TState>();
 			
 			Action call = delegate() {
-				while (Interlocked.Increment(ref i) < endExclusive && !state.IsStopped)
-					action.Invoke(i, state);
+				int index;
+				while ((index = Interlocked.Increment(ref i)) < endExclusive && !state.IsStopped)
+					action.Invoke(index, state);
 			};
 			
 			DoWork(call, true, false).Wait();

@@ -8,4 +8,20 @@ namespace Firefly.Threading {
         public T State { get; set; }
         public ParallelState() : base() { }
     }
+
+    /// <summary>
+    /// Shared by every iteration of a parallel loop: once any iteration calls Stop, the loop's
+    /// replicas take no further iterations.
+    /// </summary>
+    public class ParallelState
+    {
+        private volatile bool _isStopped;
+
+        public bool IsStopped { get { return _isStopped; } }
+
+        public void Stop()
+        {
+            _isStopped = true;
+        }
+    }
 }

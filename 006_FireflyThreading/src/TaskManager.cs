@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Windows.Forms;
 using System.Threading;
 using Firefly.Threading.Synchronisation;
@@ -258,7 +259,7 @@ namespace Firefly.Threading
                 }
             }
 
-            Tasks.Dequeue(out task);
+            Tasks.TryDequeue(out task);
 
             return task;
         }
