@@ -7,7 +7,7 @@ namespace Firefly
     /// </summary>
     public interface IFireflyDrawable
     {
-        event FireflyEvent<IFireflyDrawable, VisibleChangedEventArgs> VisibleChanged;
+        event FireflyEvent<IFireflyDrawable, FireFly.VisibleChangedEventArgs> VisibleChanged;
         event FireflyEvent<IFireflyDrawable, DrawOrderChangedEventArgs> DrawOrderChanged;
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace Firefly.Compositors
     {
         #region IFireflyDrawable
 
-        public event FireflyEvent<IFireflyDrawable, VisibleChangedEventArgs> VisibleChanged;
+        public event FireflyEvent<IFireflyDrawable, FireFly.VisibleChangedEventArgs> VisibleChanged;
 
         public event FireflyEvent<IFireflyDrawable, DrawOrderChangedEventArgs> DrawOrderChanged;
 
@@ -24,7 +24,7 @@ namespace Firefly.Compositors
                 _visible = value;
 
                 // Raised on every assignment, even when the value is unchanged.
-                if (VisibleChanged != null) VisibleChanged(this, new VisibleChangedEventArgs(_visible));
+                if (VisibleChanged != null) VisibleChanged(this, new FireFly.VisibleChangedEventArgs(_visible));
             }
         }
 

@@ -134,7 +134,7 @@ namespace FireFly.Input
 
                 if (UpdateOrderChanged != null)
                 {
-                    UpdateOrderChanged(this, new UpdateOrderChangedEventArgs(_updateOrder));
+                    UpdateOrderChanged(this, new Firefly.UpdateOrderChangedEventArgs(_updateOrder));
                 }
             }
         }

@@ -1,5 +1,4 @@
 using Firefly.Input;
-using Firefly.Logging;
 using Firefly.Metrics;
 using Microsoft.Xna.Framework;
 using System;

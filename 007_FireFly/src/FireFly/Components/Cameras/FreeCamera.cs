@@ -1,7 +1,3 @@
-using Firefly.Logging;
-using Firefly.Scene;
-using Firefly.Geometry;
-using Firefly.Geometry.Fireflex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,0 +1,9 @@
+namespace Firefly.Metrics
+{
+    /// <summary>
+    /// Marks a value that a component exposes as a metric.
+    /// </summary>
+    public interface IMetric
+    {
+    }
+}
