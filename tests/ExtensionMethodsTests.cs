@@ -1,5 +1,7 @@
+// 007 has a class named Firefly.ExtensionMethods, so 004's namespace comes through an alias.
+extern alias extensions;
 using System.Net;
-using Firefly.ExtensionMethods;
+using extensions::Firefly.ExtensionMethods;
 using Microsoft.Xna.Framework;
 using Xunit;
 

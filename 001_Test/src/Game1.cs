@@ -4,6 +4,8 @@ using FireFly.Cameras;
 using FireFly.Compositors;
 using FireFly.Components.TerrainComponent;
 using FireFly.Input;
+using Firefly.Compositors;
+using Firefly.Components.Terrain;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -91,7 +93,7 @@ namespace Test
                                         RedTexture = Content.Load<Texture2D>("TexR"),
                                         GreenTexture = Content.Load<Texture2D>("TexG"),
                                         BlueTexture = Content.Load<Texture2D>("TexB"),
-                                        BlackTexture = Content.Load<Texture2D>("TexBase"),
+                                        BaseTexture = Content.Load<Texture2D>("TexBase"),
                                         SunlightDirection = Vector3.Normalize(new Vector3(0.5f, 0.5f, 0.8f)),
                                         SunlightColor = new Vector3(2.3f, 2.0f, 1.8f)
                                     };
@@ -106,9 +108,11 @@ namespace Test
                                            3.0f);
             _quadTerrain.Initialize();
 
-            _debugCompositor = new DebugCompositor(this, 20, 40, Color.White, "basic", 0);
-            _debugCompositor.AddCompositor(_quadTerrain.RenderedPrimitivesCompositor);
-            _debugCompositor.AddCompositor(_quadTerrain.LevelOfDetailCompositor);
+            _debugCompositor = new DebugCompositor(this, new Vector2(20, 40), Color.White, "basic", 0);
+            _debugCompositor.RegisterCompositor(_quadTerrain.RenderedPrimitivesCompositor);
+            _debugCompositor.RegisterCompositor(_quadTerrain.LevelOfDetailCompositor);
+            // Enabled, so that Update counts the frames of the FPS line.
+            _debugCompositor.Enabled = true;
 
             m_vertexDeclaration=new VertexDeclaration(GraphicsDevice,VertexPosition.VertexElements);
 
@@ -155,6 +159,7 @@ namespace Test
                 // The terrain updates after the camera, so anything it reads from the shared
                 // camera reflects this frame's movement.
                 _quadTerrain.Update(gameTime);
+                _debugCompositor.Update(gameTime);
 
                 base.Update(gameTime);
             }

@@ -26,8 +26,13 @@ namespace Firefly.Components.Terrain
         /// and disposes the texture once copied.
         /// </summary>
         public HeightMap(ContentManager content, string heightMap)
+            : this(content.Load<Texture2D>(heightMap))
         {
-            _texture = content.Load<Texture2D>(heightMap);
+        }
+
+        public HeightMap(Texture2D heightMap)
+        {
+            _texture = heightMap;
             if (_texture == null) { throw new NullReferenceException("The heightmap texture cannot be null."); }
             this.Width = _texture.Width;
             this.Height = _texture.Height;

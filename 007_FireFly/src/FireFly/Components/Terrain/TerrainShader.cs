@@ -112,7 +112,7 @@ namespace Firefly.Components.Terrain
         /// </summary>
         public Texture2D RedTexture
         {
-            get { return Effect.Parameters["RedTexture"].GetValueTexture2D(); }
+            get { return Effect.Parameters["RTexture"].GetValueTexture2D(); }
             set { Effect.Parameters["RTexture"].SetValue(value); }
         }
 
@@ -121,7 +121,7 @@ namespace Firefly.Components.Terrain
         /// </summary>
         public Texture2D GreenTexture
         {
-            get { return Effect.Parameters["GreenTexture"].GetValueTexture2D(); }
+            get { return Effect.Parameters["GTexture"].GetValueTexture2D(); }
             set { Effect.Parameters["GTexture"].SetValue(value); }
         }
 
@@ -130,7 +130,7 @@ namespace Firefly.Components.Terrain
         /// </summary>
         public Texture2D BlueTexture
         {
-            get { return Effect.Parameters["BlueTexture"].GetValueTexture2D(); }
+            get { return Effect.Parameters["BTexture"].GetValueTexture2D(); }
             set { Effect.Parameters["BTexture"].SetValue(value); }
         }
 

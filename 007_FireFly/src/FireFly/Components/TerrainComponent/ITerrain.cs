@@ -9,7 +9,7 @@ namespace FireFly.Components.TerrainComponent
 	/// Defines the common properties that all terrain components need.
 	/// This is used to support custom terrain component.
 	/// </summary>
-	public interface ITerrain : Collections.IQuadTree, IDrawableEngineComponent, Firefly.Components.Cameras.IHasCamera
+	public interface ITerrain : Firefly.Collections.IQuadTree, IDrawableEngineComponent, Firefly.Components.Cameras.IHasCamera
 	{
 		/// <summary>
 		/// Gets the heightmap used to create the terrain.

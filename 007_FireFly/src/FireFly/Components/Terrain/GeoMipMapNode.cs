@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Firefly.Collections;
-using Firefly.Framework;
 
 namespace Firefly.Components.Terrain
 {
@@ -447,5 +446,10 @@ namespace Firefly.Components.Terrain
         {
             Position = new Vector2(x, y);
         } 
+
+        public void Dispose()
+        {
+            Indices = null;
+        }
     }
 }
