@@ -13,16 +13,18 @@ namespace Test
         {
             _inputManager = new InputManager(this);
 
+            // The moves come before LeftShift, whose handler then keeps the moved camera above
+            // the ground in the same frame.
+            _inputManager.Keyboard.MapKey(null, Keys.W, forwardAction_Invoked);
+            _inputManager.Keyboard.MapKey(null, Keys.S, backwardAction_Invoked);
+            _inputManager.Keyboard.MapKey(null, Keys.A, leftAction_Invoked);
+            _inputManager.Keyboard.MapKey(null, Keys.D, rightAction_Invoked);
+
             _inputManager.Keyboard.MapKey(null, Keys.Escape, exitAction_Invoked);
             _inputManager.Keyboard.MapKey(null, Keys.Tab, toggleFillMode_Invoked);
             _inputManager.Keyboard.MapKey(null, Keys.LeftShift, shiftAction_Invoked);
             _inputManager.Keyboard.MapKey(null, Keys.OemMinus, minusAction_Invoked);
             _inputManager.Keyboard.MapKey(null, Keys.OemPlus, plusAction_Invoked);
-
-            _inputManager.Keyboard.MapKey(null, Keys.W, forwardAction_Invoked);
-            _inputManager.Keyboard.MapKey(null, Keys.S, backwardAction_Invoked);
-            _inputManager.Keyboard.MapKey(null, Keys.A, leftAction_Invoked);
-            _inputManager.Keyboard.MapKey(null, Keys.D, rightAction_Invoked);
 
             // The mouse reports its movement from the middle of the window, where it is put back
             // every frame.
