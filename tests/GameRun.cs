@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Globalization;
+using Xunit;
 using Microsoft.Xna.Framework;
 
 namespace Firefly.Tests
@@ -52,6 +54,24 @@ namespace Firefly.Tests
         public static string Fill(string frameLine)
         {
             return frameLine.Split(' ').First(part => part.StartsWith("fill=")).Substring("fill=".Length);
+        }
+    
+        /// <summary>
+        /// Every frame drew primitives and the overlay: the heading, FPS, the rendered primitives
+        /// and the level of detail; by the last frame FPS has been computed.
+        /// </summary>
+        public static void AssertOverlay(List<string> frames, string levelOfDetail)
+        {
+            foreach (string frame in frames)
+            {
+                int primitives = Primitives(frame);
+                Assert.True(primitives > 0);
+                Assert.Contains("| Debug Information: | FPS: ", frame);
+                Assert.Contains("| Rendered Primitives: " + primitives + " |", frame);
+                Assert.EndsWith("| Level of Detail: " + levelOfDetail, frame);
+            }
+            string fps = frames.Last().Split('|')[2].Trim().Substring("FPS: ".Length);
+            Assert.True(double.Parse(fps, CultureInfo.InvariantCulture) > 0);
         }
     }
 }

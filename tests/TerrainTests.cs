@@ -3,13 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Firefly.Components.Cameras;
 using Firefly.Components.Terrain;
-using FireFly.Components.TerrainComponent;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 
 namespace Firefly.Tests
 {
+    // Inside this namespace, before 008's namespace of the same name.
+    using QuadTerrain = FireFly.Components.TerrainComponent.QuadTerrain;
+
     public class TerrainTests
     {
         const int Size = 129;

@@ -1,15 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using FireFly.Cameras;
-using FireFly.Components.TerrainComponent;
 using Microsoft.Xna.Framework;
 using Xunit;
 
 namespace Firefly.Tests
 {
+    // Inside this namespace, before 008's namespace of the same name.
+    using QuadTerrain = FireFly.Components.TerrainComponent.QuadTerrain;
+
     /// <summary>001_Test's Game1, driven through the stand-in's input script.</summary>
     public class TerrainViewerTests
     {
@@ -43,16 +44,7 @@ namespace Firefly.Tests
             List<string> frames = GameRun.Run(new Test.Game1(), GameRun.Repeat("", 2500));
 
             Assert.Equal(2500, frames.Count);
-            foreach (string frame in frames)
-            {
-                int primitives = GameRun.Primitives(frame);
-                Assert.True(primitives > 0);
-                Assert.Contains("| Debug Information: | FPS: ", frame);
-                Assert.Contains("| Rendered Primitives: " + primitives + " |", frame);
-                Assert.EndsWith("| Level of Detail: 3.50", frame);
-            }
-            string fps = frames.Last().Split('|')[2].Trim().Substring("FPS: ".Length);
-            Assert.True(double.Parse(fps, CultureInfo.InvariantCulture) > 0);
+            GameRun.AssertOverlay(frames, "3.50");
         }
 
         [Fact]

@@ -1,14 +1,12 @@
 #region Using Statements
 using System;
+using FireFly;
+using Firefly.Compositors;
+using Firefly.Components.Terrain;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
-using Microsoft.Xna.Framework.Storage;
-using QuadTerrain.Compositors;
 #endregion
 
 namespace QuadTerrain
@@ -87,7 +85,7 @@ namespace QuadTerrain
             terrainShader.RedTexture = Content.Load<Texture2D>("TexR");
             terrainShader.GreenTexture = Content.Load<Texture2D>("TexG");
             terrainShader.BlueTexture = Content.Load<Texture2D>("TexB");
-            terrainShader.BlackTexture = Content.Load<Texture2D>("TexBase");
+            terrainShader.BaseTexture = Content.Load<Texture2D>("TexBase");
 
            
             // Starting sun direction; Update overwrites it every active frame, so this only
@@ -100,12 +98,14 @@ namespace QuadTerrain
             _quadTerrain.Initialize();
             
             // Instantiate debug compositor for drawing debug text
-            _debugCompositor = new DebugCompositor(this, 20, 40, Color.White, "basic", 0);
+            _debugCompositor = new DebugCompositor(this, new Vector2(20, 40), Color.White, "basic", 0);
 
             // Only the terrain's primitive count and level of detail are listed; the debug
             // compositor draws them in the order added.
-            _debugCompositor.AddCompositor(_quadTerrain.RenderedPrimitivesCompositor);
-            _debugCompositor.AddCompositor(_quadTerrain.LevelOfDetailCompositor);
+            _debugCompositor.RegisterCompositor(_quadTerrain.RenderedPrimitivesCompositor);
+            _debugCompositor.RegisterCompositor(_quadTerrain.LevelOfDetailCompositor);
+            // Enabled, so that Update counts the frames of the FPS line.
+            _debugCompositor.Enabled = true;
 
                     // Starting level of detail; Q and E change it by 0.01 per frame while held,
                     // with no bounds.
@@ -252,6 +252,7 @@ namespace QuadTerrain
                 _quadTerrain.LevelOfDetail = lodLevel;
 
                 _quadTerrain.Update(gameTime);
+                _debugCompositor.Update(gameTime);
 
                 base.Update(gameTime);
 
