@@ -32,12 +32,7 @@ namespace QuadTerrain
 
         public void Updatecamera()
         {
-            RotationMatrix = Matrix.CreateFromYawPitchRoll(Yaw, Pitch, Roll);
-            Forward = RotationMatrix.Forward;
-            ViewMatrix = Matrix.CreateLookAt(Position, Position + Forward, Vector3.Up);
-            ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(FieldOfView), aspectRatio, NearClipPlane, FarClipPlane);
-            WorldViewMatrix = ViewMatrix * ProjectionMatrix;
-            BoundingFrustum = new BoundingFrustum(ViewMatrix * ProjectionMatrix);
+            UpdateMatrices(aspectRatio);
         }
     }
 }

@@ -102,18 +102,20 @@ namespace Firefly.Collections.Specialized
 
         private Stack<object> Available(Type type)
         {
-            Stack<object> available;
-            if (!_available.TryGetValue(type, out available))
-                _available[type] = available = new Stack<object>();
-            return available;
+            return Of(_available, type);
         }
 
         private List<object> Used(Type type)
         {
-            List<object> used;
-            if (!_used.TryGetValue(type, out used))
-                _used[type] = used = new List<object>();
-            return used;
+            return Of(_used, type);
+        }
+
+        private static T Of<T>(Dictionary<Type, T> byType, Type type) where T : new()
+        {
+            T items;
+            if (!byType.TryGetValue(type, out items))
+                byType[type] = items = new T();
+            return items;
         }
     }
 }

@@ -232,19 +232,9 @@ namespace Firefly.Components.Cameras
         {
             if (Enabled)
             {
-                // Order matters: Forward comes from the new rotation, and the view is built from
-                // Forward.
-                RotationMatrix = Matrix.CreateFromYawPitchRoll(Yaw, Pitch, Roll);
-                Forward = RotationMatrix.Forward;
-
                 // The aspect ratio is read from the viewport each update, so a resized viewport is
                 // picked up on the next Update.
-                ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(FieldOfView), Game.GraphicsDevice.Viewport.AspectRatio, NearClipPlane, FarClipPlane);
-                ViewMatrix = Matrix.CreateLookAt(Position, (Position + Forward), Vector3.Up);
-                // With an identity world this equals the matrix the frustum is built from.
-                WorldViewMatrix = Matrix.Identity * ViewMatrix * ProjectionMatrix;
-
-                BoundingFrustum = new BoundingFrustum(ViewMatrix * ProjectionMatrix);
+                UpdateMatrices(Game.GraphicsDevice.Viewport.AspectRatio);
 
                 // The metric exists only while MetricsEnabled is true.
                 if (_positionMetric != null)
@@ -257,6 +247,25 @@ namespace Firefly.Components.Cameras
                     _updateComplete(this, gameTime);
                 }
             }
+        }
+
+        /// <summary>
+        /// Builds the rotation, Forward, the view and projection matrices and the frustum from yaw,
+        /// pitch, roll and Position.
+        /// </summary>
+        protected void UpdateMatrices(float aspectRatio)
+        {
+            // Order matters: Forward comes from the new rotation, and the view is built from
+            // Forward.
+            RotationMatrix = Matrix.CreateFromYawPitchRoll(Yaw, Pitch, Roll);
+            Forward = RotationMatrix.Forward;
+
+            ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(FieldOfView), aspectRatio, NearClipPlane, FarClipPlane);
+            ViewMatrix = Matrix.CreateLookAt(Position, (Position + Forward), Vector3.Up);
+            // With an identity world this equals the matrix the frustum is built from.
+            WorldViewMatrix = Matrix.Identity * ViewMatrix * ProjectionMatrix;
+
+            BoundingFrustum = new BoundingFrustum(ViewMatrix * ProjectionMatrix);
         }
 
         #endregion

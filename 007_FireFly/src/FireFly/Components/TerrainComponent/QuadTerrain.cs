@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Firefly.Collections;
 using Firefly.Components.Cameras;
 using Firefly.Components.Terrain;
@@ -171,12 +172,18 @@ namespace FireFly.Components.TerrainComponent
                 return;
 
             // A node is split while the camera is nearer than LevelOfDetail times its width.
-            foreach (GeoMipMapNode node in NodeList)
+            for (int depth = 0; depth <= MaxNodeDepth; depth++)
             {
-                BoundingBox box = node.BoundingBox;
-                node.DistanceFromCamera = Vector3.Distance(Camera.Position, (box.Min + box.Max) / 2);
-                _split[node.Depth][(int)node.Position.X * (1 << node.Depth) / (HeightMap.Width - 1), (int)node.Position.Y * (1 << node.Depth) / (HeightMap.Height - 1)] =
-                    node.Depth < MaxNodeDepth && node.DistanceFromCamera < LevelOfDetail * (node.Scale - 1) * XZScale;
+                for (int z = 0; z < 1 << depth; z++)
+                {
+                    for (int x = 0; x < 1 << depth; x++)
+                    {
+                        GeoMipMapNode node = _nodes[depth][x, z];
+                        BoundingBox box = node.BoundingBox;
+                        node.DistanceFromCamera = Vector3.Distance(Camera.Position, (box.Min + box.Max) / 2);
+                        _split[depth][x, z] = depth < MaxNodeDepth && node.DistanceFromCamera < LevelOfDetail * (node.Scale - 1) * XZScale;
+                    }
+                }
             }
             Balance();
 
@@ -185,14 +192,12 @@ namespace FireFly.Components.TerrainComponent
             Collect(0, 0, 0);
             SortedNodeList.Sort(new DistanceComparer());
 
-            int indices = 0;
             foreach (GeoMipMapNode node in SortedNodeList)
             {
                 node.CopyIndices(ref _vertexIndices, ref _renderedIndices);
                 _renderedIndices[node.VertexIndex] += node.Indices[node.StitchingVersion].Length;
-                indices += node.Indices[node.StitchingVersion].Length;
             }
-            RenderedPrimitives = indices / 3;
+            RenderedPrimitives = _renderedIndices.Sum() / 3;
 
             RenderedPrimitivesCompositor.Text = "Rendered Primitives: " + RenderedPrimitives;
             LevelOfDetailCompositor.Text = "Level of Detail: " + LevelOfDetail.ToString("0.00", CultureInfo.InvariantCulture);
@@ -280,6 +285,12 @@ namespace FireFly.Components.TerrainComponent
             Shader.ProjectionMatrix = Camera.ProjectionMatrix;
             Shader.WorldViewMatrix = Camera.WorldViewMatrix;
 
+            for (int i = 0; i < _renderedIndices.Length; i++)
+            {
+                if (_renderedIndices[i] > 0)
+                    DynamicIndexBuffers[i].SetData(_vertexIndices[i]);
+            }
+
             Effect effect = Shader.Effect;
             effect.Begin();
             foreach (EffectPass pass in effect.CurrentTechnique.Passes)
@@ -289,7 +300,6 @@ namespace FireFly.Components.TerrainComponent
                 {
                     if (_renderedIndices[i] == 0)
                         continue;
-                    DynamicIndexBuffers[i].SetData(_vertexIndices[i]);
                     GraphicsDevice.Vertices[0].SetSource(VertexMap.VertexBuffers[i], 0, VertexPosition.SizeInBytes);
                     GraphicsDevice.Indices = DynamicIndexBuffers[i];
                     GraphicsDevice.DrawIndexedPrimitives(PrimitiveType.TriangleList, 0, 0, VertexMap.Verticies[i].Length, 0, _renderedIndices[i] / 3);
