@@ -23,7 +23,21 @@ namespace Firefly.Tests
         public void Dispose()
         {
             if (TaskManager.Initialized)
+            {
+                WaitForIdleWorkers();
                 TaskManager.Stop(true);
+            }
+        }
+
+        /// <summary>
+        /// Stopping the pool waits on each worker's current task and rethrows its error. A worker
+        /// clears its current task only after the task's waiters were released, so a test that
+        /// ends on a failing task lets the workers go idle before the pool is replaced.
+        /// </summary>
+        public static void WaitForIdleWorkers()
+        {
+            while (TaskManager.ToArray().Any(task => task != null))
+                Thread.Sleep(1);
         }
     }
 
@@ -37,6 +51,8 @@ namespace Firefly.Tests
         {
             // Re-initialising waits on the workers' last tasks and rethrows their errors, so the
             // pool is only replaced when a test changed its size.
+            if (TaskManager.Initialized)
+                TaskPoolFixture.WaitForIdleWorkers();
             if (!TaskManager.Initialized || TaskManager.ActiveThreadCount != 2)
                 TaskManager.Initialize(2);
         }
@@ -128,11 +144,19 @@ namespace Firefly.Tests
             AggregateException error = Assert.Throws<AggregateException>(() => failing.Wait());
             Assert.Equal(2, error.Exceptions.Length);
 
-            // WaitAll waits on the tasks that the workers are running.
+            // WaitAll waits on the tasks that the workers are running. The tasks keep running
+            // rather than sleep: the daemon swaps out a worker seen blocked in a task, and WaitAll
+            // then no longer sees that task.
             int ran = 0;
             Semaphore started = new Semaphore();
             for (int i = 0; i < 2; i++)
-                Parallel.DoWork(() => { started.Release(); Thread.Sleep(50); Interlocked.Increment(ref ran); });
+                Parallel.DoWork(() =>
+                {
+                    started.Release();
+                    System.Diagnostics.Stopwatch busy = System.Diagnostics.Stopwatch.StartNew();
+                    while (busy.ElapsedMilliseconds < 50) { }
+                    Interlocked.Increment(ref ran);
+                });
             started.Aquire();
             started.Aquire();
             Task.WaitAll();

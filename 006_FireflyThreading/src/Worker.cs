@@ -31,7 +31,6 @@ namespace Firefly.Threading
             Sleep = new ManualResetEvent(false);
             Thread = new Thread(Run);
             Thread.Name = "Firefly Worker";
-            Thread.IsBackground = true;
         }
 
         public void Start()
