@@ -2,6 +2,7 @@ using System.Xml.Linq;
 using Firefly;
 using Firefly.Compositors;
 using Firefly.Components;
+using Firefly.Components.Cameras;
 using Firefly.Entities;
 using Firefly.Entities.Skies;
 using Firefly.Framework;
@@ -131,7 +132,7 @@ namespace SceneManagerTest
 
             #region Compositors
             //Add Debug Stuff
-            _debugCompositor = new TextCompositorCollection(new Vector2(20, 10));
+            _debugCompositor = new TextCompositorCollection(new Vector2(20, 10), Color.White, null, 0, 1.0f, 0.0f);
 
             _cameraPosition = new TextCompositor();
             _skyTheta = new TextCompositor();
@@ -144,9 +145,8 @@ namespace SceneManagerTest
 
             //Add Test Info
             _testInfo = new TextCompositorCollection(
-                origin: new Vector2(20, _screenHeight - (_debugCompositor.SpriteFont.MeasureString("Y").Y * 0.75f * 3)),
-                color: Color.White,
-                scale: 0.75f);
+                new Vector2(20, _screenHeight - (_debugCompositor.SpriteFont.MeasureString("Y").Y * 0.75f * 3)),
+                Color.White, null, 0, 0.75f, 0.0f);
 
             _movementMapping = new TextCompositor();
             _terrainMapping = new TextCompositor();

@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework;
-using Firefly.Core;
 using System.Collections.Generic;
 
 namespace Firefly.Collections

@@ -5,7 +5,6 @@ using Firefly.Framework;
 using Firefly.SceneManagement;
 using System.Xml.Linq;
 using Firefly.Components.Cameras;
-using Firefly.ExtensionMethods;
 using System;
 
 namespace Firefly.Entities

@@ -4,10 +4,8 @@ using Firefly.Entities.Skies;
 using Firefly.Entities.Terrain.GeoMipMap;
 using Firefly.Components;
 using Firefly.Components.Cameras;
-using Firefly.Collections.Generic;
-using Firefly.ExtensionMethods;
+using Firefly.Collections;
 using System.Xml.Linq;
-using Firefly.Components.Lights;
 using System.Collections.Generic;
 using System;
 using System.Linq;
@@ -21,7 +19,7 @@ namespace Firefly.SceneManagement
     /// sky, components and zones are built by Load.
     /// </summary>
     public class Scene
-        : UpdateableList<IZone>, IScene
+        : ObservableList<IZone>, IScene
     {
         #region Properties
 

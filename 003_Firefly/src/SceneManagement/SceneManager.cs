@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Firefly.Components.Cameras;
 using Firefly.Entities.Terrain.GeoMipMap;
-using Firefly.Collections.Generic;
+using Firefly.Collections;
 using Firefly.Framework;
 using System.Runtime.CompilerServices;
 using IDrawable = Firefly.Framework.IDrawable;
@@ -14,7 +14,7 @@ namespace Firefly.SceneManagement
     /// Holds a list of scenes and forwards update and draw to them; only the scene at the active
     /// index is left enabled and visible when that index is set.
     /// </summary>
-    public class SceneManager : UpdateableList<IScene>, ISceneManager
+    public class SceneManager : ObservableList<IScene>, ISceneManager
     {
         int _activeSceneIndex;
 

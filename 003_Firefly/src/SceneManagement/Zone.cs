@@ -10,7 +10,6 @@ using Firefly.Entities.Terrain.GeoMipMap;
 
 using Firefly.Framework;
 
-using Firefly.ExtensionMethods;
 
 using IDrawable = Firefly.Framework.IDrawable;
 using IUpdateable = Firefly.Framework.IUpdateable;
@@ -56,8 +55,8 @@ namespace Firefly.SceneManagement
             props.BlueTexture = shader.Element("BlueTexture").Value;
             props.GreenTexture = shader.Element("GreenTexture").Value;
             props.BlackTexture = shader.Element("BlackTexture").Value;
-            props.SunlightDirection = shader.Element("SunlightDirection").Value.Parse();
-            props.SunlightColor = shader.Element("SunlightColor").Value.Parse();
+            props.SunlightDirection = Vector3.Zero.Parse(shader.Element("SunlightDirection").Value);
+            props.SunlightColor = Vector3.Zero.Parse(shader.Element("SunlightColor").Value);
             props.DiffuseScale = float.Parse(shader.Element("DiffuseScale").Value);
             props.DetailScale = float.Parse(shader.Element("DetailScale").Value);
             props.DetailMapStrength = float.Parse(shader.Element("DetailMapStrength").Value);

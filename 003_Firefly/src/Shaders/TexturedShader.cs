@@ -1,4 +1,3 @@
-using Firefly.Rendering.Shaders;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Firefly.Shaders

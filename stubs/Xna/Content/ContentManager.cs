@@ -26,9 +26,14 @@ namespace Microsoft.Xna.Framework.Content
         private readonly Dictionary<string, object> _loaded = new Dictionary<string, object>();
 
         public ContentManager(IServiceProvider serviceProvider)
+            : this(serviceProvider, string.Empty)
+        {
+        }
+
+        public ContentManager(IServiceProvider serviceProvider, string rootDirectory)
         {
             ServiceProvider = serviceProvider;
-            RootDirectory = string.Empty;
+            RootDirectory = rootDirectory;
         }
 
         public IServiceProvider ServiceProvider { get; private set; }
@@ -42,9 +47,18 @@ namespace Microsoft.Xna.Framework.Content
         public virtual T Load<T>(string assetName)
         {
             object asset;
-            if (_loaded.TryGetValue(assetName, out asset))
-                return (T)asset;
+            if (!_loaded.TryGetValue(assetName, out asset))
+            {
+                asset = ReadAsset<T>(assetName, null);
+                _loaded[assetName] = asset;
+            }
+            return (T)asset;
+        }
 
+        /// <summary>Reads the asset from its file, without the cache that Load keeps.</summary>
+        protected T ReadAsset<T>(string assetName, Action<IDisposable> recordDisposableObject)
+        {
+            object asset;
             string path = Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RootDirectory), assetName);
             try
             {
@@ -61,7 +75,6 @@ namespace Microsoft.Xna.Framework.Content
             {
                 throw new ContentLoadException("Error loading \"" + assetName + "\". " + e.Message, e);
             }
-            _loaded[assetName] = asset;
             return (T)asset;
         }
 

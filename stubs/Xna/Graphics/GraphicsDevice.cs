@@ -18,6 +18,7 @@ namespace Microsoft.Xna.Framework.Graphics
             GraphicsDeviceCapabilities = new GraphicsDeviceCapabilities();
             Vertices = new VertexStreamCollection();
             ClipPlanes = new ClipPlaneCollection();
+            DepthStencilBuffer = new DepthStencilBuffer(this, 800, 600, DepthFormat.Depth24Stencil8, MultiSampleType.None, 0);
         }
 
         public RenderState RenderState { get; private set; }

@@ -5,7 +5,7 @@ namespace Firefly.Components.Cameras
 	using System.Xml.Linq;
 	using Firefly;
 	using Input;
-    using ExtensionMethods;
+    using Vector3Extensions = ExtensionMethods.Vector3Extensions;
 
 	public abstract class CameraBase : ComponentBase, ICamera
 	{

@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace Firefly.Components.Terrain {
+namespace Firefly.Entities.Terrain {
     public class NormalMap {
 
         public Vector3[,] NormalStore;
@@ -10,7 +10,7 @@ namespace Firefly.Components.Terrain {
 
         public NormalMap(HeightMap heightMap, int verticalScale, int horizontalScale) {
             NormalStore = new Vector3[heightMap.Width, heightMap.Height];
-            NormalTexture = new Texture2D( Engine.GraphicsDevice, heightMap.Width, heightMap.Height, 0, TextureUsage.AutoGenerateMipMap, SurfaceFormat.Color );
+            NormalTexture = new Texture2D( Engine.Instance.GraphicsDevice, heightMap.Width, heightMap.Height, 0, TextureUsage.AutoGenerateMipMap, SurfaceFormat.Color );
             GenerateVertexNormals( heightMap.Width, heightMap.Height, ref heightMap.HeightStore, verticalScale, horizontalScale );
         }
 

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Firefly.Framework;
 
-namespace Firefly.Components.Terrain
+namespace Firefly.Entities.Terrain
 {
     /// <summary>
     /// Splits a square heightmap into Count blocks of BufferSize x BufferSize vertices, stored in
@@ -55,7 +55,7 @@ namespace Firefly.Components.Terrain
                 // Arrays are (BufferSize + 1) squared, one row and column more than the
                 // BufferSize-wide row stride used when writing into them.
                 Verticies[allocateIndex] = new VertexPosition[(BufferSize + 1) * (BufferSize + 1)];
-                VertexBuffers[allocateIndex] = new VertexBuffer(Engine.GraphicsDevice, (BufferSize + 1) * (BufferSize + 1) * VertexPosition.SizeInBytes, BufferUsage.WriteOnly);
+                VertexBuffers[allocateIndex] = new VertexBuffer(Engine.Instance.GraphicsDevice, (BufferSize + 1) * (BufferSize + 1) * VertexPosition.SizeInBytes, BufferUsage.WriteOnly);
                 // Room for two triangles (six indices) per cell of a BufferSize x BufferSize grid.
                 Indices[allocateIndex] = new int[BufferSize * BufferSize * 6];
             }

@@ -6,7 +6,6 @@ using Firefly.Collections;
 using Firefly.Components;
 using Firefly.Components.Cameras;
 
-using Firefly.ExtensionMethods;
 
 using Firefly.Framework;
 

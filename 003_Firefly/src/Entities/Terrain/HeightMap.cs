@@ -49,7 +49,7 @@ namespace Firefly.Entities.Terrain
             GenerateHeightMap();
             SmoothHeightMap(passes);
 
-            Engine.Instance.ContentManager.Unload(heightMap);
+            Engine.Instance.ContentManager.Unload("Textures/Terrain/HeightMaps/" + heightMap);
             _texture.Dispose();
             _texture = null;
         }

@@ -1,10 +1,6 @@
 using System;
 using System.Xml.Linq;
 using Firefly.Components.Cameras;
-using Firefly.Components.Cameras.PerspectiveCameras;
-using Firefly.Core;
-using Firefly.Graphics;
-using Firefly.Scene.Application;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

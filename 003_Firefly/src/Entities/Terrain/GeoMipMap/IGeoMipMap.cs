@@ -1,4 +1,4 @@
-using Firefly.Collections.Spatial;
+using Firefly.Collections;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

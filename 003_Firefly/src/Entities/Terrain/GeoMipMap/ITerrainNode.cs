@@ -1,5 +1,4 @@
 using Firefly.Collections;
-using Firefly.Collections.Spatial;
 
 namespace Firefly.Entities.Terrain.GeoMipMap
 {

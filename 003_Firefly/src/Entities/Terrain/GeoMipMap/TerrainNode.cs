@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Firefly;
 using Firefly.Collections;
-using Firefly.Collections.Spatial;
 using Firefly.ExtensionMethods;
 using Firefly.Framework;
 using Array = System.Array;
@@ -573,6 +572,14 @@ namespace Firefly.Entities.Terrain.GeoMipMap
         public void SetPosition(float x, float y)
         {
             this.Position = new Vector2(x, y);
+        }
+
+        #endregion
+        #region IDisposable Members
+
+        public void Dispose()
+        {
+            Indices = null;
         }
 
         #endregion

@@ -26,10 +26,7 @@ namespace FireFly.Components.TerrainComponent
 
         /// <summary>The nodes of each depth, indexed [x, z] in patches of that depth.</summary>
         private GeoMipMapNode[][,] _nodes;
-        /// <summary>Whether a node is replaced by its four children this frame.</summary>
-        private bool[][,] _split;
-        /// <summary>The depth of the node drawn over each cell of the deepest level.</summary>
-        private int[,] _drawnDepth;
+        private GeoMipMapLevels _levels;
         private int[][] _vertexIndices;
         private int[] _renderedIndices;
 
@@ -107,8 +104,7 @@ namespace FireFly.Components.TerrainComponent
 
             MaxNodeDepth = (int)Math.Round(Math.Log((HeightMap.Height - 1) / (PatchSize - 1), 2));
             _nodes = new GeoMipMapNode[MaxNodeDepth + 1][,];
-            _split = new bool[MaxNodeDepth + 1][,];
-            _drawnDepth = new int[1 << MaxNodeDepth, 1 << MaxNodeDepth];
+            _levels = new GeoMipMapLevels(MaxNodeDepth);
             NodeList = new List<IQuadTreeNode>();
             SortedNodeList = new List<IQuadTreeNode>();
             int[] capacity = new int[VertexMap.Count + 1];
@@ -117,7 +113,6 @@ namespace FireFly.Components.TerrainComponent
             {
                 int count = 1 << depth, size = (HeightMap.Height - 1) / count;
                 _nodes[depth] = new GeoMipMapNode[count, count];
-                _split[depth] = new bool[count, count];
                 for (int z = 0; z < count; z++)
                 {
                     for (int x = 0; x < count; x++)
@@ -172,24 +167,17 @@ namespace FireFly.Components.TerrainComponent
                 return;
 
             // A node is split while the camera is nearer than LevelOfDetail times its width.
-            for (int depth = 0; depth <= MaxNodeDepth; depth++)
+            _levels.Choose((depth, x, z) =>
             {
-                for (int z = 0; z < 1 << depth; z++)
-                {
-                    for (int x = 0; x < 1 << depth; x++)
-                    {
-                        GeoMipMapNode node = _nodes[depth][x, z];
-                        BoundingBox box = node.BoundingBox;
-                        node.DistanceFromCamera = Vector3.Distance(Camera.Position, (box.Min + box.Max) / 2);
-                        _split[depth][x, z] = depth < MaxNodeDepth && node.DistanceFromCamera < LevelOfDetail * (node.Scale - 1) * XZScale;
-                    }
-                }
-            }
-            Balance();
+                GeoMipMapNode node = _nodes[depth][x, z];
+                BoundingBox box = node.BoundingBox;
+                node.DistanceFromCamera = Vector3.Distance(Camera.Position, (box.Min + box.Max) / 2);
+                return node.DistanceFromCamera < LevelOfDetail * (node.Scale - 1) * XZScale;
+            });
 
             SortedNodeList.Clear();
             Array.Clear(_renderedIndices, 0, _renderedIndices.Length);
-            Collect(0, 0, 0);
+            _levels.Collect(Collect);
             SortedNodeList.Sort(new DistanceComparer());
 
             foreach (GeoMipMapNode node in SortedNodeList)
@@ -204,78 +192,16 @@ namespace FireFly.Components.TerrainComponent
         }
 
         /// <summary>
-        /// Splits coarse nodes until no drawn node meets a neighbour more than one level coarser,
-        /// so every seam can be stitched.
+        /// Keeps a drawn node that is inside the camera's frustum, with the index variant that
+        /// stitches it to its coarser neighbours.
         /// </summary>
-        private void Balance()
+        private void Collect(int depth, int x, int z, int stitching)
         {
-            int cells = 1 << MaxNodeDepth;
-            bool changed = true;
-            while (changed)
-            {
-                changed = false;
-                for (int z = 0; z < cells; z++)
-                {
-                    for (int x = 0; x < cells; x++)
-                    {
-                        int depth = 0;
-                        while (depth < MaxNodeDepth && _split[depth][x >> (MaxNodeDepth - depth), z >> (MaxNodeDepth - depth)])
-                            depth++;
-                        _drawnDepth[x, z] = depth;
-                    }
-                }
-                for (int z = 0; z < cells; z++)
-                {
-                    for (int x = 0; x < cells; x++)
-                    {
-                        changed |= SplitCoarse(x, z, x - 1, z) | SplitCoarse(x, z, x + 1, z) | SplitCoarse(x, z, x, z - 1) | SplitCoarse(x, z, x, z + 1);
-                    }
-                }
-            }
-        }
-
-        private bool SplitCoarse(int x, int z, int neighbourX, int neighbourZ)
-        {
-            int cells = 1 << MaxNodeDepth;
-            if (neighbourX < 0 || neighbourZ < 0 || neighbourX >= cells || neighbourZ >= cells)
-                return false;
-            int depth = _drawnDepth[neighbourX, neighbourZ];
-            if (depth >= _drawnDepth[x, z] - 1)
-                return false;
-            _split[depth][neighbourX >> (MaxNodeDepth - depth), neighbourZ >> (MaxNodeDepth - depth)] = true;
-            return true;
-        }
-
-        /// <summary>
-        /// Walks down to the drawn nodes, keeps those inside the camera's frustum and chooses the
-        /// index variant that stitches them to their coarser neighbours.
-        /// </summary>
-        private void Collect(int depth, int x, int z)
-        {
-            if (_split[depth][x, z])
-            {
-                for (int i = 0; i < 4; i++)
-                    Collect(depth + 1, x * 2 + i % 2, z * 2 + i / 2);
-                return;
-            }
-
             GeoMipMapNode node = _nodes[depth][x, z];
             if (Camera.BoundingFrustum != null && !Camera.BoundingFrustum.Intersects(node.BoundingBox))
                 return;
 
-            int cells = 1 << (MaxNodeDepth - depth), left = x * cells, top = z * cells, last = (1 << MaxNodeDepth) - 1;
-            bool up = top > 0 && _drawnDepth[left, top - 1] < depth;
-            bool down = top + cells <= last && _drawnDepth[left, top + cells] < depth;
-            bool leftSide = left > 0 && _drawnDepth[left - 1, top] < depth;
-            bool right = left + cells <= last && _drawnDepth[left + cells, top] < depth;
-
-            QuadPosition stitch = QuadPosition.None;
-            if (up) stitch = leftSide ? QuadPosition.LeftUp : right ? QuadPosition.RightUp : QuadPosition.Up;
-            else if (down) stitch = leftSide ? QuadPosition.LeftDown : right ? QuadPosition.RightDown : QuadPosition.Down;
-            else if (leftSide) stitch = QuadPosition.Left;
-            else if (right) stitch = QuadPosition.Right;
-            node.StitchingVersion = (int)stitch;
-
+            node.StitchingVersion = stitching;
             SortedNodeList.Add(node);
         }
 
@@ -319,7 +245,7 @@ namespace FireFly.Components.TerrainComponent
         /// </summary>
         public float GetHeight(float xPos, float zPos)
         {
-            return Interpolate(xPos / XZScale, zPos / XZScale, 1);
+            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, 1) * YScale;
         }
 
         /// <summary>The height of the nearest sample, not interpolated.</summary>
@@ -332,8 +258,8 @@ namespace FireFly.Components.TerrainComponent
         public float GetLODHeight(float xPos, float zPos)
         {
             int cells = (1 << MaxNodeDepth) - 1, cellSize = PatchSize - 1;
-            int depth = _drawnDepth[Math.Min(Sample(xPos, HeightMap.Width) / cellSize, cells), Math.Min(Sample(zPos, HeightMap.Height) / cellSize, cells)];
-            return Interpolate(xPos / XZScale, zPos / XZScale, (HeightMap.Width - 1) / (1 << depth) / cellSize);
+            int depth = _levels.DrawnDepth(Math.Min(Sample(xPos, HeightMap.Width) / cellSize, cells), Math.Min(Sample(zPos, HeightMap.Height) / cellSize, cells));
+            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, (HeightMap.Width - 1) / (1 << depth) / cellSize) * YScale;
         }
 
         /// <summary>The normal of the nearest sample.</summary>
@@ -345,30 +271,12 @@ namespace FireFly.Components.TerrainComponent
         /// <summary>The normals of the four nearest samples, blended by distance.</summary>
         public Vector3 GetNormalEx(float xPos, float zPos)
         {
-            float u = MathHelper.Clamp(xPos / XZScale, 0, HeightMap.Width - 1), v = MathHelper.Clamp(zPos / XZScale, 0, HeightMap.Height - 1);
-            int x0 = (int)u, z0 = (int)v, x1 = Math.Min(x0 + 1, HeightMap.Width - 1), z1 = Math.Min(z0 + 1, HeightMap.Height - 1);
-            Vector3[,] n = NormalMap.NormalStore;
-            float fx = u - x0, fz = v - z0;
-            return Vector3.Normalize((n[x0, z0] * (1 - fx) + n[x1, z0] * fx) * (1 - fz) + (n[x0, z1] * (1 - fx) + n[x1, z1] * fx) * fz);
+            return GeoMipMapLevels.Interpolate(NormalMap.NormalStore, xPos / XZScale, zPos / XZScale);
         }
 
         private int Sample(float position, int samples)
         {
             return (int)Math.Round(MathHelper.Clamp(position / XZScale, 0, samples - 1));
-        }
-
-        /// <summary>Bilinear height at sample coordinates u, v on a grid of the given step.</summary>
-        private float Interpolate(float u, float v, int step)
-        {
-            u = MathHelper.Clamp(u, 0, HeightMap.Width - 1);
-            v = MathHelper.Clamp(v, 0, HeightMap.Height - 1);
-            int x0 = (int)u / step * step, z0 = (int)v / step * step;
-            int x1 = Math.Min(x0 + step, HeightMap.Width - 1), z1 = Math.Min(z0 + step, HeightMap.Height - 1);
-            float fx = x1 == x0 ? 0 : (u - x0) / (x1 - x0), fz = z1 == z0 ? 0 : (v - z0) / (z1 - z0);
-            float[,] h = HeightMap.HeightStore;
-            float near = h[x0, z0] + (h[x1, z0] - h[x0, z0]) * fx;
-            float far = h[x0, z1] + (h[x1, z1] - h[x0, z1]) * fx;
-            return (near + (far - near) * fz) * YScale;
         }
 
         #endregion

@@ -1,0 +1,9 @@
+namespace Firefly.Input
+{
+    /// <summary>
+    /// Marks a processor of a game pad's maps.
+    /// </summary>
+    public interface IGamePadMapProcessor : IInputProcessor
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Firefly.Input
+{
+    /// <summary>
+    /// Marks a processor of the mouse's maps.
+    /// </summary>
+    public interface IMouseMapProcessor : IInputProcessor
+    {
+    }
+}

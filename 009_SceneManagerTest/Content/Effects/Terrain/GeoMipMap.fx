@@ -1,0 +1,1 @@
+// Placeholder for the GeoMipMap effect: the XNA stand-in does not compile shaders.

@@ -1,0 +1,1 @@
+// Placeholder for the Textured effect: the XNA stand-in does not compile shaders.

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Firefly.Compositors;
+using Firefly.Entities.Skies;
+using Firefly.Input;
+using Firefly.SceneManagement;
+using Firefly.Services;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using SceneManagerTest;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Firefly.Tests
+{
+    /// <summary>Starts the engine as 009 does, so its content, device and services are there.</summary>
+    public class EngineFixture
+    {
+        public EngineFixture()
+        {
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            GameRun.Run(new TestGame(), new[] { "mouse=400,300" });
+        }
+    }
+
+    public class EngineTests : IClassFixture<EngineFixture>
+    {
+        private const string FreeCamera = "<Component Type=\"ICamera\" SubType=\"Free\"><Pitch>0</Pitch><Position>1,2,3</Position></Component>";
+
+        private static string SceneFile(string id, string content)
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "<Scene ID=\"" + id + "\">" + content + "</Scene>");
+            return path;
+        }
+
+        [Fact]
+        public void SceneManagerLoadsTheFirstSceneAndEnablesOnlyTheActiveOne()
+        {
+            SceneManager manager = new SceneManager();
+            manager.Add(SceneFile("A", FreeCamera));
+            manager.Add(SceneFile("B", FreeCamera));
+
+            Assert.Equal(0, manager.ActiveSceneIndex);
+            Assert.Equal("A", manager.ActiveScene.ID);
+            Assert.True(manager[0].Enabled);
+            Assert.False(manager[1].Enabled);
+            Assert.Equal(new Vector3(1, 2, 3), manager.ActiveCamera.Position);
+            Assert.True(manager.Contains("B"));
+            Assert.False(manager.Contains("C"));
+
+            manager.ActiveSceneIndex = 1;
+            Assert.Equal(new[] { false, true }, manager.Select(scene => scene.Enabled && scene.Visible));
+
+            manager.Unload("A");
+            Assert.False(manager[0].Enabled || manager[0].Visible);
+            Assert.True(manager[1].Enabled);
+            Assert.Throws<ArgumentOutOfRangeException>(() => manager.ActiveSceneIndex = 2);
+        }
+
+        [Fact]
+        public void SceneLoadsCameraSkyAndZoneFromItsFile()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("\"TestScene\"", "\"Loaded\"").Replace("\"ExtendedSkyDome\"", "\"SkyDome\""));
+            Scene scene = new Scene(Engine.Instance.SceneManager, file);
+            scene.Load();
+
+            Assert.Equal("Loaded", scene.ID);
+            Assert.Equal(new Vector3(512, 100, 512), scene.ActiveCamera.Position);
+            Assert.Equal(1.5f, ((SkyDome)scene.Sky).Theta);
+            Assert.Equal(257, scene.ActiveZone.Terrain.Width);
+            Assert.NotNull(((Zone)scene.ActiveZone).Water);
+        }
+
+        [Fact]
+        public void SceneWithoutACameraHasNoActiveCamera()
+        {
+            Scene scene = new Scene(new SceneManager(), SceneFile("Empty", string.Empty));
+            scene.Load();
+
+            Assert.Throws<NoCameraDefinedException>(() => scene.ActiveCamera);
+        }
+
+        [Fact]
+        public void ServiceContainerRefusesASecondProviderOfOneType()
+        {
+            ServiceContainer services = new ServiceContainer();
+            services.AddService<string>("first");
+
+            Assert.Throws<Exception>(() => services.AddService(typeof(string), "second"));
+            Assert.Equal("first", services.GetService<string>());
+        }
+
+        [Fact]
+        public void TextCompositorCollectionPlacesItsCompositorsLineUnderLine()
+        {
+            TextCompositorCollection collection = new TextCompositorCollection(new Vector2(20, 10), Color.White, null, 4, 1.0f, 0.0f);
+            TextCompositor first = new TextCompositor(), second = new TextCompositor();
+            TextCompositor placed = new TextCompositor(new Vector2(5, 5), Color.Gold, null, 1.0f, 0.0f);
+            collection.RegisterCompositor(first);
+            collection.RegisterCompositor(second);
+            collection.RegisterCompositor(placed);
+
+            float line = collection.SpriteFont.MeasureString("M").Y;
+            Assert.Equal(new Vector2(20, 10 + line + 4), first.Position);
+            Assert.Equal(new Vector2(20, 10 + 2 * line + 4), second.Position);
+            Assert.Equal(new Vector2(5, 5), placed.Position);
+            Assert.Equal(Color.White, placed.FontColor);
+        }
+
+        #region Input
+
+        /// <summary>Records what each map showed when it called its processor.</summary>
+        private class Recorder : IKeyMapProcessor, IMouseAxisMapProcessor, IMouseScrollWheelMapProcessor, IGamePadButtonMapProcessor
+        {
+            public readonly List<string> Calls = new List<string>();
+            public int Frame;
+
+            public void ProcessKeyMap(KeyMap map)
+            {
+                Calls.Add(Frame + " " + map.Action + " down=" + map.IsMapDown + " held=" + map.WasMapHeld);
+            }
+
+            public void ProcessAxisMap(MouseAxisMap map)
+            {
+                Calls.Add(Frame + " axis " + map.PositionDelta);
+            }
+
+            public void ProcessScrollMap(MouseScrollWheelMap map)
+            {
+                Calls.Add(Frame + " wheel " + map.ScrollDelta);
+            }
+
+            public void ProcessButtonMap(GamePadButtonMap map)
+            {
+                Calls.Add(Frame + " pad down=" + map.IsMapDown + " held=" + map.WasMapHeld);
+            }
+        }
+
+        /// <summary>Updates an input manager once a frame, with the maps the test gives it.</summary>
+        private class InputGame : Game
+        {
+            private readonly Action<InputManager, Recorder> _map;
+            private InputManager _input;
+            public readonly Recorder Recorder = new Recorder();
+
+            public InputGame(Action<InputManager, Recorder> map)
+            {
+                _map = map;
+                new GraphicsDeviceManager(this);
+            }
+
+            protected override void Initialize()
+            {
+                _input = new InputManager();
+                _map(_input, Recorder);
+                base.Initialize();
+            }
+
+            protected override void Update(GameTime gameTime)
+            {
+                Recorder.Frame++;
+                _input.Update(gameTime);
+            }
+        }
+
+        private static List<string> Record(Action<InputManager, Recorder> map, params string[] script)
+        {
+            InputGame game = new InputGame(map);
+            GameRun.Run(game, script);
+            return game.Recorder.Calls;
+        }
+
+        [Fact]
+        public void KeyMapCallsItsProcessorOnPressHoldAndRelease()
+        {
+            List<string> calls = Record((input, recorder) => input.MapKey(new[] { Keys.K }, recorder, "K"), "", "K", "K", "", "");
+
+            Assert.Equal(new[] { "2 K down=True held=False", "3 K down=True held=True", "4 K down=False held=False" }, calls);
+        }
+
+        [Fact]
+        public void KeyChordActsOnlyWhenAllItsKeysAreDown()
+        {
+            List<string> calls = Record((input, recorder) => input.MapKey(new[] { Keys.RightControl, Keys.O }, recorder, "Chord"),
+                                        "O", "", "RightControl", "RightControl O", "O", "");
+
+            Assert.Equal(new[] { "4 Chord down=True held=False", "5 Chord down=False held=False" }, calls);
+        }
+
+        [Fact]
+        public void MouseMapsReportMovementAndScrolling()
+        {
+            List<string> calls = Record((input, recorder) => { input.MapMouseAxis(recorder); input.MapMouseScrollWheel(recorder); },
+                                        "mouse=10,10", "mouse=15,12", "", "wheel=120", "wheel=120");
+
+            Assert.Equal(new[] { "1 axis {X:10 Y:10}", "2 axis {X:5 Y:2}", "4 wheel 120" }, calls);
+        }
+
+        [Fact]
+        public void GamePadButtonMapCallsItsProcessor()
+        {
+            List<string> calls = Record((input, recorder) => input.MapGamePadButton(PlayerIndex.One, new[] { GamePadButton.A }, recorder),
+                                        "pad=B", "pad=A", "pad=A", "pad=B");
+
+            Assert.Equal(new[] { "2 pad down=True held=False", "3 pad down=True held=True", "4 pad down=False held=False" }, calls);
+        }
+
+        #endregion
+    }
+}
