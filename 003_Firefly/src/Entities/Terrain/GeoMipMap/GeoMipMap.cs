@@ -217,6 +217,14 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                 _renderedIndices[node.VertexIndex] += node.Indices[node.StitchingVersion].Length;
             }
 
+            // Filled here, because the water draws the terrain's reflection and refraction in its
+            // own Update, before Draw.
+            for (int i = 0; i < _renderedIndices.Length; i++)
+            {
+                if (_renderedIndices[i] > 0)
+                    _dynamicIndexBuffers[i].SetData(_vertexIndices[i]);
+            }
+
             base.Update(gameTime);
         }
 
@@ -241,12 +249,6 @@ namespace Firefly.Entities.Terrain.GeoMipMap
         {
             if (!Visible)
                 return;
-
-            for (int i = 0; i < _renderedIndices.Length; i++)
-            {
-                if (_renderedIndices[i] > 0)
-                    _dynamicIndexBuffers[i].SetData(_vertexIndices[i]);
-            }
 
             Render(Matrix.Identity);
             base.Draw(gameTime);
