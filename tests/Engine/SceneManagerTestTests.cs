@@ -48,10 +48,11 @@ namespace Firefly.Tests
         [Fact]
         public void StartDrawsTheSceneAndTheDebugText()
         {
-            List<string> frames = Run("");
+            // Enough frames for the FPS text's first half-second window to close.
+            List<string> frames = Run(GameRun.Repeat("", 20000).ToArray());
             int indices = TerrainIndices();
 
-            Assert.Equal(2, frames.Count);
+            Assert.Equal(20001, frames.Count);
             Assert.True(indices > 0);
             foreach (string frame in frames)
             {
@@ -60,6 +61,7 @@ namespace Firefly.Tests
                 Assert.Contains("| Camera Position: {X:512 Y:100 Z:512} | SkyDome Theta: 1.5 | Rendered Indices: " + indices + " |", frame);
                 Assert.Contains("| Left[A] Right[D] Forward[W] Backward[S] | Toggle FillMode[F1] Hover[Space] Wireframe Overlay[RCtrl + O] |", frame);
             }
+            Assert.True(Number(Regex.Match(frames.Last(), @"FPS: (\S+)").Groups[1].Value) > 0);
         }
 
         [Fact]

@@ -57,7 +57,7 @@ namespace Firefly.Compositors
             // Frames and real time are summed until more than 500 ms have passed, then the rate is
             // recomputed; for example 31 frames over 510 ms gives about 60.78 fps.
             _elapsedFrames++;
-            _millisecondsElapsed += gameTime.ElapsedRealTime.Milliseconds;
+            _millisecondsElapsed += gameTime.ElapsedRealTime.TotalMilliseconds;
 
             if (_millisecondsElapsed > 500)
             {
