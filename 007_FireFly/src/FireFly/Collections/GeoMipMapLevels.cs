@@ -27,10 +27,46 @@ namespace Firefly.Collections
 
         public int MaxDepth { get; private set; }
 
-        /// <summary>The depth of the patch drawn over a cell of the deepest level.</summary>
-        public int DrawnDepth(int cellX, int cellZ)
+        /// <summary>
+        /// Builds the patches of every depth, indexed [x, z] in patches of that depth, each made by
+        /// create(depth, x, z, parent), and links each to its children and its neighbours.
+        /// </summary>
+        public static T[][,] Build<T>(int maxDepth, Func<int, int, int, T, T> create) where T : class, IQuadTreeNode
         {
-            return _drawnDepth[cellX, cellZ];
+            T[][,] nodes = new T[maxDepth + 1][,];
+            for (int depth = 0; depth <= maxDepth; depth++)
+            {
+                int count = 1 << depth;
+                nodes[depth] = new T[count, count];
+                for (int z = 0; z < count; z++)
+                {
+                    for (int x = 0; x < count; x++)
+                    {
+                        T parent = depth == 0 ? null : nodes[depth - 1][x / 2, z / 2];
+                        T node = create(depth, x, z, parent);
+                        nodes[depth][x, z] = node;
+
+                        if (parent != null)
+                        {
+                            if (x % 2 == 0 && z % 2 == 0) parent.LeftUpNode = node;
+                            if (x % 2 == 1 && z % 2 == 0) parent.RightUpNode = node;
+                            if (x % 2 == 0 && z % 2 == 1) parent.LeftDownNode = node;
+                            if (x % 2 == 1 && z % 2 == 1) parent.RightDownNode = node;
+                        }
+                        if (x > 0)
+                        {
+                            node.LeftNode = nodes[depth][x - 1, z];
+                            node.LeftNode.RightNode = node;
+                        }
+                        if (z > 0)
+                        {
+                            node.UpNode = nodes[depth][x, z - 1];
+                            node.UpNode.DownNode = node;
+                        }
+                    }
+                }
+            }
+            return nodes;
         }
 
         /// <summary>
@@ -113,6 +149,23 @@ namespace Firefly.Collections
             else if (leftSide) stitching = 4;
             else if (right) stitching = 2;
             draw(depth, x, z, stitching);
+        }
+
+        /// <summary>
+        /// The height of the mesh drawn this frame at sample coordinates u, v: interpolated on the
+        /// step of the patch that covers the point, whose patches have patchSize samples a side.
+        /// </summary>
+        public float LodHeight(float[,] heights, float u, float v, int patchSize)
+        {
+            int width = heights.GetLength(0), cells = (1 << MaxDepth) - 1, cellSize = patchSize - 1;
+            int depth = _drawnDepth[Math.Min(Nearest(u, width) / cellSize, cells), Math.Min(Nearest(v, heights.GetLength(1)) / cellSize, cells)];
+            return Interpolate(heights, u, v, (width - 1) / (1 << depth) / cellSize);
+        }
+
+        /// <summary>The index of the sample nearest coordinate u, on a map of the given samples.</summary>
+        public static int Nearest(float u, int samples)
+        {
+            return (int)Math.Round(MathHelper.Clamp(u, 0, samples - 1));
         }
 
         /// <summary>

@@ -107,48 +107,21 @@ namespace Firefly.Entities.Terrain.GeoMipMap
             LoadShader();
 
             MaxNodeDepth = (int)Math.Round(Math.Log((HeightMap.Height - 1) / (PatchSize - 1), 2));
-            _nodes = new TerrainNode[MaxNodeDepth + 1][,];
             _levels = new GeoMipMapLevels(MaxNodeDepth);
             NodeList = new List<IQuadTreeNode>();
             SortedNodeList = new List<IQuadTreeNode>();
             int[] capacity = new int[VertexMap.Count + 1];
 
-            for (int depth = 0; depth <= MaxNodeDepth; depth++)
+            _nodes = GeoMipMapLevels.Build<TerrainNode>(MaxNodeDepth, (depth, x, z, parent) =>
             {
-                int count = 1 << depth, size = (HeightMap.Height - 1) / count;
-                _nodes[depth] = new TerrainNode[count, count];
-                for (int z = 0; z < count; z++)
-                {
-                    for (int x = 0; x < count; x++)
-                    {
-                        TerrainNode parent = depth == 0 ? null : _nodes[depth - 1][x / 2, z / 2];
-                        TerrainNode node = new TerrainNode(HeightMap.Width, HeightMap.Height, ref NormalMap.NormalStore, PatchSize,
-                                                           VertexBufferSize, HorizontalScale, depth, new Vector2(x * size, z * size),
-                                                           parent, ref VertexMap.Verticies);
-                        _nodes[depth][x, z] = node;
-                        NodeList.Add(node);
-                        capacity[node.VertexIndex] += node.RenderedIndicesCount;
-
-                        if (parent != null)
-                        {
-                            if (x % 2 == 0 && z % 2 == 0) parent.LeftUpNode = node;
-                            if (x % 2 == 1 && z % 2 == 0) parent.RightUpNode = node;
-                            if (x % 2 == 0 && z % 2 == 1) parent.LeftDownNode = node;
-                            if (x % 2 == 1 && z % 2 == 1) parent.RightDownNode = node;
-                        }
-                        if (x > 0)
-                        {
-                            node.LeftNode = _nodes[depth][x - 1, z];
-                            node.LeftNode.RightNode = node;
-                        }
-                        if (z > 0)
-                        {
-                            node.UpNode = _nodes[depth][x, z - 1];
-                            node.UpNode.DownNode = node;
-                        }
-                    }
-                }
-            }
+                int size = (HeightMap.Height - 1) >> depth;
+                TerrainNode node = new TerrainNode(HeightMap.Width, HeightMap.Height, ref NormalMap.NormalStore, PatchSize,
+                                                   VertexBufferSize, HorizontalScale, depth, new Vector2(x * size, z * size),
+                                                   parent, ref VertexMap.Verticies);
+                NodeList.Add(node);
+                capacity[node.VertexIndex] += node.RenderedIndicesCount;
+                return node;
+            });
             Root = _nodes[0][0, 0];
 
             _vertexIndices = new int[capacity.Length][];
@@ -303,9 +276,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
         /// <summary>The height of the mesh drawn this frame: interpolated on the covering patch's step.</summary>
         public float GetLodHeight(float x, float z)
         {
-            int cells = (1 << MaxNodeDepth) - 1, cellSize = PatchSize - 1;
-            int depth = _levels.DrawnDepth(Math.Min(Sample(x, HeightMap.Width) / cellSize, cells), Math.Min(Sample(z, HeightMap.Height) / cellSize, cells));
-            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, x / HorizontalScale, z / HorizontalScale, (HeightMap.Width - 1) / (1 << depth) / cellSize) * VerticalScale;
+            return _levels.LodHeight(HeightMap.HeightStore, x / HorizontalScale, z / HorizontalScale, PatchSize) * VerticalScale;
         }
 
         /// <summary>The normal of the nearest sample.</summary>
@@ -341,7 +312,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
 
         private int Sample(float position, int samples)
         {
-            return (int)Math.Round(MathHelper.Clamp(position / HorizontalScale, 0, samples - 1));
+            return GeoMipMapLevels.Nearest(position / HorizontalScale, samples);
         }
 
         #endregion

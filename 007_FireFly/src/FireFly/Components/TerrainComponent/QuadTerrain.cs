@@ -103,48 +103,21 @@ namespace FireFly.Components.TerrainComponent
             Shader.NormalTexture = NormalMap.NormalTexture;
 
             MaxNodeDepth = (int)Math.Round(Math.Log((HeightMap.Height - 1) / (PatchSize - 1), 2));
-            _nodes = new GeoMipMapNode[MaxNodeDepth + 1][,];
             _levels = new GeoMipMapLevels(MaxNodeDepth);
             NodeList = new List<IQuadTreeNode>();
             SortedNodeList = new List<IQuadTreeNode>();
             int[] capacity = new int[VertexMap.Count + 1];
 
-            for (int depth = 0; depth <= MaxNodeDepth; depth++)
+            _nodes = GeoMipMapLevels.Build<GeoMipMapNode>(MaxNodeDepth, (depth, x, z, parent) =>
             {
-                int count = 1 << depth, size = (HeightMap.Height - 1) / count;
-                _nodes[depth] = new GeoMipMapNode[count, count];
-                for (int z = 0; z < count; z++)
-                {
-                    for (int x = 0; x < count; x++)
-                    {
-                        GeoMipMapNode parent = depth == 0 ? null : _nodes[depth - 1][x / 2, z / 2];
-                        GeoMipMapNode node = new GeoMipMapNode(HeightMap.Width, HeightMap.Height, ref NormalMap.NormalStore, PatchSize,
-                                                               VertexBufferSize, (int)XZScale, depth, new Vector2(x * size, z * size),
-                                                               parent, ref VertexMap.Verticies);
-                        _nodes[depth][x, z] = node;
-                        NodeList.Add(node);
-                        capacity[node.VertexIndex] += node.RenderedIndicesCount;
-
-                        if (parent != null)
-                        {
-                            if (x % 2 == 0 && z % 2 == 0) parent.LeftUpNode = node;
-                            if (x % 2 == 1 && z % 2 == 0) parent.RightUpNode = node;
-                            if (x % 2 == 0 && z % 2 == 1) parent.LeftDownNode = node;
-                            if (x % 2 == 1 && z % 2 == 1) parent.RightDownNode = node;
-                        }
-                        if (x > 0)
-                        {
-                            node.LeftNode = _nodes[depth][x - 1, z];
-                            node.LeftNode.RightNode = node;
-                        }
-                        if (z > 0)
-                        {
-                            node.UpNode = _nodes[depth][x, z - 1];
-                            node.UpNode.DownNode = node;
-                        }
-                    }
-                }
-            }
+                int size = (HeightMap.Height - 1) >> depth;
+                GeoMipMapNode node = new GeoMipMapNode(HeightMap.Width, HeightMap.Height, ref NormalMap.NormalStore, PatchSize,
+                                                       VertexBufferSize, (int)XZScale, depth, new Vector2(x * size, z * size),
+                                                       parent, ref VertexMap.Verticies);
+                NodeList.Add(node);
+                capacity[node.VertexIndex] += node.RenderedIndicesCount;
+                return node;
+            });
             Root = _nodes[0][0, 0];
 
             _vertexIndices = new int[capacity.Length][];
@@ -257,9 +230,7 @@ namespace FireFly.Components.TerrainComponent
         /// <summary>The height of the mesh drawn this frame: interpolated on the covering patch's step.</summary>
         public float GetLODHeight(float xPos, float zPos)
         {
-            int cells = (1 << MaxNodeDepth) - 1, cellSize = PatchSize - 1;
-            int depth = _levels.DrawnDepth(Math.Min(Sample(xPos, HeightMap.Width) / cellSize, cells), Math.Min(Sample(zPos, HeightMap.Height) / cellSize, cells));
-            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, (HeightMap.Width - 1) / (1 << depth) / cellSize) * YScale;
+            return _levels.LodHeight(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, PatchSize) * YScale;
         }
 
         /// <summary>The normal of the nearest sample.</summary>
@@ -276,7 +247,7 @@ namespace FireFly.Components.TerrainComponent
 
         private int Sample(float position, int samples)
         {
-            return (int)Math.Round(MathHelper.Clamp(position / XZScale, 0, samples - 1));
+            return GeoMipMapLevels.Nearest(position / XZScale, samples);
         }
 
         #endregion
