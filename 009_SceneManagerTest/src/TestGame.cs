@@ -91,6 +91,10 @@ namespace SceneManagerTest
                 new Keys[] { Keys.D },
                 Engine.Instance.SceneManager.ActiveCamera,
                 CameraActions.MoveRight);
+            Engine.Instance.InputManager.MapKey(
+                new Keys[] { Keys.Space },
+                Engine.Instance.SceneManager.ActiveCamera,
+                CameraActions.MoveUp);
 
             //Binds the Mouse for camera movement.
             Engine.Instance.InputManager.MapMouseAxis(Engine.Instance.SceneManager.ActiveScene.ActiveCamera);

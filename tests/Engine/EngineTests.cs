@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Firefly.Components.Cameras;
 using Firefly.Compositors;
 using Firefly.Entities.Skies;
+using Firefly.Entities.Terrain.GeoMipMap;
 using Firefly.Input;
 using Firefly.SceneManagement;
 using Firefly.Services;
@@ -60,6 +62,10 @@ namespace Firefly.Tests
             Assert.False(manager[0].Enabled || manager[0].Visible);
             Assert.True(manager[1].Enabled);
             Assert.Throws<ArgumentOutOfRangeException>(() => manager.ActiveSceneIndex = 2);
+
+            manager.Unload("B");
+            Assert.Equal(-1, manager.ActiveSceneIndex);
+            Assert.False(manager[1].Enabled || manager[1].Visible);
         }
 
         [Fact]
@@ -75,6 +81,57 @@ namespace Firefly.Tests
             Assert.Equal(1.5f, ((SkyDome)scene.Sky).Theta);
             Assert.Equal(257, scene.ActiveZone.Terrain.Width);
             Assert.NotNull(((Zone)scene.ActiveZone).Water);
+        }
+
+        [Fact]
+        public void SceneBindsTheInputItsEntitiesCarry()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("<Phi>0</Phi>", "<Phi>0</Phi><InputBindings><Binding Type=\"MouseScrollWheelMap\" /></InputBindings>"));
+            Scene scene = new Scene(Engine.Instance.SceneManager, file);
+            scene.EntityParser = (EntityParser)Delegate.CreateDelegate(typeof(EntityParser), Engine.Instance.Game, "EntityParser");
+            scene.Load();
+
+            Record((input, recorder) => { }, Engine.Instance.InputManager, "", "wheel=120");
+            Assert.Equal(1.56f, ((SkyDome)scene.Sky).Theta, 3);
+        }
+
+        [Fact]
+        public void TerrainStitchesTheEdgeThatFacesACoarserPatch()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("\"ExtendedSkyDome\"", "\"SkyDome\"").Replace("Flat257", "Hill")
+                                        .Replace("<PatchSize>17", "<PatchSize>65").Replace("<VertexBufferSize>65", "<VertexBufferSize>257").Replace("512,100,512", "2048,1750,2048"));
+            Scene scene = new Scene(Engine.Instance.SceneManager, file);
+            scene.Load();
+            GeoMipMap terrain = (GeoMipMap)scene.ActiveZone.Terrain;
+            GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero);
+            // Straight down on the middle of the 1025-pixel hill: the finest patches lie below and
+            // coarser ones ring them in view.
+            ((CameraBase)scene.ActiveCamera).Pitch = -1.57f;
+            scene.ActiveCamera.Update(time);
+            terrain.Update(time);
+
+            // TerrainNode's variants by the side they stitch: Up is its far row, Down its near row.
+            int[][] variants = { new[] { 1, 5, 8 }, new[] { 3, 6, 7 }, new[] { 4, 7, 8 }, new[] { 2, 5, 6 } };
+            List<TerrainNode> drawn = terrain.SortedNodeList.Cast<TerrainNode>().ToList();
+            int[] seams = new int[4];
+            foreach (TerrainNode node in drawn)
+            {
+                int size = node.ScaleFactor - 1;
+                Vector2[] across = { new Vector2(0, size + 1), new Vector2(0, -1), new Vector2(-1, 0), new Vector2(size + 1, 0) };
+                for (int side = 0; side < 4; side++)
+                {
+                    Vector2 point = node.Position + across[side];
+                    if (drawn.Any(other => other.Depth < node.Depth && point.X >= other.Position.X && point.X < other.Position.X + other.ScaleFactor - 1
+                                           && point.Y >= other.Position.Y && point.Y < other.Position.Y + other.ScaleFactor - 1))
+                    {
+                        Assert.Contains(node.StitchingVersion, variants[side]);
+                        seams[side]++;
+                    }
+                }
+            }
+            Assert.True(seams[0] > 0 && seams[1] > 0);
         }
 
         [Fact]
@@ -149,15 +206,16 @@ namespace Firefly.Tests
             private InputManager _input;
             public readonly Recorder Recorder = new Recorder();
 
-            public InputGame(Action<InputManager, Recorder> map)
+            public InputGame(Action<InputManager, Recorder> map, InputManager input)
             {
                 _map = map;
+                _input = input;
                 new GraphicsDeviceManager(this);
             }
 
             protected override void Initialize()
             {
-                _input = new InputManager();
+                _input = _input ?? new InputManager();
                 _map(_input, Recorder);
                 base.Initialize();
             }
@@ -171,7 +229,13 @@ namespace Firefly.Tests
 
         private static List<string> Record(Action<InputManager, Recorder> map, params string[] script)
         {
-            InputGame game = new InputGame(map);
+            return Record(map, null, script);
+        }
+
+        /// <summary>Runs the script on the given input manager, or on a new one when it is null.</summary>
+        private static List<string> Record(Action<InputManager, Recorder> map, InputManager input, params string[] script)
+        {
+            InputGame game = new InputGame(map, input);
             GameRun.Run(game, script);
             return game.Recorder.Calls;
         }

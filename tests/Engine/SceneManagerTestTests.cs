@@ -65,9 +65,9 @@ namespace Firefly.Tests
         }
 
         [Fact]
-        public void KeysMoveAndMouseTurnsTheCamera()
+        public void KeysMoveAndHoverAndMouseTurnsTheCamera()
         {
-            Vector3[] positions = Run("W", "S", "A", "D", "mouse=440,300", "W").Select(CameraPosition).ToArray();
+            Vector3[] positions = Run("W", "S", "A", "D", "mouse=440,300", "W", "Space", "Space").Select(CameraPosition).ToArray();
 
             Assert.True(positions[1].Z < positions[0].Z);
             Assert.Equal(positions[0], positions[2]);
@@ -75,6 +75,7 @@ namespace Firefly.Tests
             Assert.Equal(positions[0], positions[4]);
             Assert.Equal(positions[4], positions[5]);
             Assert.True(positions[6].X != positions[5].X && positions[6].Z < positions[5].Z);
+            Assert.True(positions[8].Y > positions[7].Y && positions[7].Y > positions[6].Y);
         }
 
         [Fact]

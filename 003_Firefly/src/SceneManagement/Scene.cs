@@ -68,15 +68,9 @@ namespace Firefly.SceneManagement
                 }
                 if (component != null)
                 {
-                    // Bindings are taken from Binding elements directly under the entity; the
-                    // InputBindings element only acts as a switch that turns the parsing on.
-                    if (entity.Element("InputBindings") != null)
-                    {
-                        foreach (XElement bind in entity.Elements("Binding"))
-                        {
-                            Engine.Instance.InputManager.ParseBinding(bind, component);
-                        }
-                    }
+                    // The InputBindings element is handed on whole; ParseBinding reads the
+                    // Binding elements inside it and skips a missing one.
+                    Engine.Instance.InputManager.ParseBinding(entity.Element("InputBindings"), component);
                 }
             }
         }

@@ -140,9 +140,9 @@ namespace Firefly.SceneManagement
                 {
                     if (index == ActiveSceneIndex)
                     {
-                        // Goes through the ActiveSceneIndex setter, which throws for -1 while the
-                        // list has scenes.
-                        ActiveSceneIndex = -1;
+                        // Cleared on the field, since the setter refuses -1 while the list has
+                        // scenes.
+                        _activeSceneIndex = -1;
                     }
                     scene.Unload();
                     scene.Enabled = false;

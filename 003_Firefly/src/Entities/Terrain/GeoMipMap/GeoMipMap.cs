@@ -211,7 +211,8 @@ namespace Firefly.Entities.Terrain.GeoMipMap
             if (!Camera.BoundingFrustum.Intersects(node.BoundingBox))
                 return;
 
-            node.StitchingVersion = stitching;
+            // TerrainNode's Up edge is its far row (larger z), the levels' Up the near one.
+            node.StitchingVersion = new[] { 0, 3, 2, 1, 4, 6, 5, 8, 7 }[stitching];
             SortedNodeList.Add(node);
         }
 
