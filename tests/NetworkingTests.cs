@@ -20,7 +20,7 @@ namespace Firefly.Tests
         }
 
         [Fact]
-        public void DatagramsSentToItselfArriveAndBuffersGoBack()
+        public void DatagramsSentToItselfArriveAfterARestartAndBuffersGoBack()
         {
             ushort port = FreePort();
             List<byte[]> received = new List<byte[]>();
@@ -44,8 +44,17 @@ namespace Firefly.Tests
                         Assert.True(Monitor.Wait(received, 5000));
                 client.Stop();
 
+                // Started again, it receives on the same socket.
+                client.Start();
+                Assert.True(client.Send(new byte[] { 6 }, self));
+                lock (received)
+                    while (received.Count < 3)
+                        Assert.True(Monitor.Wait(received, 5000));
+                client.Stop();
+
                 Assert.Equal(new byte[] { 1, 2, 3 }, received[0]);
                 Assert.Equal(new byte[] { 4, 5 }, received[1]);
+                Assert.Equal(new byte[] { 6 }, received[2]);
                 Assert.Equal(4, client.AvailableBufferCount);
                 Assert.Equal(0, client.UsedBufferCount);
             }

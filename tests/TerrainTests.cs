@@ -147,15 +147,15 @@ namespace Firefly.Tests
         }
 
         [Fact]
-        public void GetHeightInterpolatesTheHeightMap()
+        public void GetHeightExInterpolatesTheHeightMap()
         {
             WithTerrain((terrain, camera) =>
             {
-                Assert.Equal(Height(7, 9) * 3f, terrain.GetHeight(70, 90), 3);
-                Assert.Equal((Height(7, 9) + Height(8, 9)) / 2f * 3f, terrain.GetHeight(75, 90), 3);
-                Assert.Equal((Height(7, 9) + Height(8, 9) + Height(7, 10) + Height(8, 10)) / 4f * 3f, terrain.GetHeight(75, 95), 3);
-                Assert.Equal(Height(0, 0) * 3f, terrain.GetHeight(-40, -40), 3);
-                Assert.Equal(Height(Size - 1, 30) * 3f, terrain.GetHeight(5000, 300), 3);
+                Assert.Equal(Height(7, 9) * 3f, terrain.GetHeightEx(70, 90), 3);
+                Assert.Equal((Height(7, 9) + Height(8, 9)) / 2f * 3f, terrain.GetHeightEx(75, 90), 3);
+                Assert.Equal((Height(7, 9) + Height(8, 9) + Height(7, 10) + Height(8, 10)) / 4f * 3f, terrain.GetHeightEx(75, 95), 3);
+                Assert.Equal(Height(0, 0) * 3f, terrain.GetHeightEx(-40, -40), 3);
+                Assert.Equal(Height(Size - 1, 30) * 3f, terrain.GetHeightEx(5000, 300), 3);
             });
         }
     }

@@ -266,10 +266,11 @@ namespace Firefly.Networking
                 // Wait for the message dispatch thread to die
                 _messageDispatchThread.Join();
 
-                // Disconnect the socket
+                // Disconnect the socket. Mono reports a UDP socket as Connected after a send, and
+                // Disconnect would unbind it, so only a stream socket is disconnected.
                 if (_socket != null)
                 {
-                    if (_socket.Connected)
+                    if (_socket.Connected && _socket.SocketType == SocketType.Stream)
                     {
                         _socket.Disconnect(true);
                     }

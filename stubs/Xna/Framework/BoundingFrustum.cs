@@ -7,7 +7,6 @@ namespace Microsoft.Xna.Framework
 
         public BoundingFrustum(Matrix value)
         {
-            Matrix = value;
             Vector4 c1 = new Vector4(value.M11, value.M21, value.M31, value.M41);
             Vector4 c2 = new Vector4(value.M12, value.M22, value.M32, value.M42);
             Vector4 c3 = new Vector4(value.M13, value.M23, value.M33, value.M43);
@@ -20,8 +19,6 @@ namespace Microsoft.Xna.Framework
             planes[4] = Make(new Vector4(0, 0, 0, 0), c3, 1);
             planes[5] = Make(c4, c3, -1);
         }
-
-        public Matrix Matrix { get; private set; }
 
         static Plane Make(Vector4 a, Vector4 b, float sign)
         {

@@ -17,7 +17,6 @@ namespace Microsoft.Xna.Framework
         {
             Content = new ContentManager(this);
             IsFixedTimeStep = true;
-            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
         }
 
         internal GraphicsDeviceManager GraphicsDeviceManager { get; set; }
@@ -26,7 +25,8 @@ namespace Microsoft.Xna.Framework
         public GraphicsDevice GraphicsDevice { get { return GraphicsDeviceManager == null ? null : GraphicsDeviceManager.GraphicsDevice; } }
         public bool IsActive { get { return true; } }
         public bool IsFixedTimeStep { get; set; }
-        public TimeSpan TargetElapsedTime { get; set; }
+        /// <summary>The step of a fixed-step game, XNA's default 1/60 s.</summary>
+        private static readonly TimeSpan TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
 
         object IServiceProvider.GetService(Type serviceType)
         {

@@ -19,5 +19,10 @@ namespace Microsoft.Xna.Framework
 
     public interface IDrawable
     {
+        bool Visible { get; }
+        int DrawOrder { get; }
+        void Draw(GameTime gameTime);
+        event EventHandler VisibleChanged;
+        event EventHandler DrawOrderChanged;
     }
 }

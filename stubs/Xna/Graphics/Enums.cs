@@ -6,14 +6,14 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum Blend { Zero, One, SourceAlpha, InverseSourceAlpha }
     public enum BufferUsage { None, WriteOnly }
     [Flags]
-    public enum ClearOptions { Target = 1, DepthBuffer = 2, Stencil = 4 }
-    public enum CompareFunction { Always, Less, GreaterEqual }
+    public enum ClearOptions { Target = 1, DepthBuffer = 2 }
+    public enum CompareFunction { Less, GreaterEqual }
     public enum CullMode { None, CullClockwiseFace, CullCounterClockwiseFace }
     public enum DepthFormat { Unknown, Depth24Stencil8 }
     public enum FillMode { Point = 1, WireFrame = 2, Solid = 3 }
     public enum MultiSampleType { None }
-    public enum PrimitiveType { PointList, LineList, LineStrip, TriangleList, TriangleStrip, TriangleFan }
-    public enum SaveStateMode { None, SaveState }
+    public enum PrimitiveType { TriangleList }
+    public enum SaveStateMode { None }
     public enum ShaderProfile { Unknown, VS_3_0 }
     public enum SpriteEffects { None }
     public enum SurfaceFormat { Color, HalfVector4 }

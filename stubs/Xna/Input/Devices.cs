@@ -75,7 +75,6 @@ namespace Microsoft.Xna.Framework.Input
                 return new GamePadState();
             return new GamePadState
             {
-                IsConnected = true,
                 Buttons = new GamePadButtons(InputScript.PadButtons.ToArray()),
                 DPad = new GamePadDPad(InputScript.PadButtons.ToArray()),
                 ThumbSticks = new GamePadThumbSticks { Left = InputScript.LeftStick, Right = InputScript.RightStick },
@@ -91,7 +90,6 @@ namespace Microsoft.Xna.Framework.Input
 
     public struct GamePadState
     {
-        public bool IsConnected { get; internal set; }
         public GamePadButtons Buttons { get; internal set; }
         public GamePadDPad DPad { get; internal set; }
         public GamePadThumbSticks ThumbSticks { get; internal set; }

@@ -50,6 +50,7 @@ namespace FireFly.Components.TerrainComponent
             YScale = yScale;
             LevelOfDetail = 3.5f;
             Enabled = true;
+            Visible = true;
             RenderedPrimitivesCompositor = new TextCompositor(game);
             LevelOfDetailCompositor = new TextCompositor(game);
         }
@@ -73,6 +74,8 @@ namespace FireFly.Components.TerrainComponent
         public DynamicIndexBuffer[] DynamicIndexBuffers { get; private set; }
         public bool Enabled { get; set; }
         public int UpdateOrder { get; set; }
+        public bool Visible { get; set; }
+        public int DrawOrder { get; set; }
 
         /// <summary>Triangles drawn by the last Update's choice of patches.</summary>
         public int RenderedPrimitives { get; private set; }
@@ -87,6 +90,8 @@ namespace FireFly.Components.TerrainComponent
 
         public event EventHandler EnabledChanged;
         public event EventHandler UpdateOrderChanged;
+        public event EventHandler VisibleChanged;
+        public event EventHandler DrawOrderChanged;
 
         #endregion
 
@@ -180,6 +185,9 @@ namespace FireFly.Components.TerrainComponent
 
         public void Draw(GameTime gameTime)
         {
+            if (!Visible)
+                return;
+
             Shader.ViewMatrix = Camera.ViewMatrix;
             Shader.ProjectionMatrix = Camera.ProjectionMatrix;
             Shader.WorldViewMatrix = Camera.WorldViewMatrix;
@@ -212,19 +220,19 @@ namespace FireFly.Components.TerrainComponent
 
         #region Heights and Normals
 
+        /// <summary>The height of the nearest sample, not interpolated.</summary>
+        public float GetHeight(float xPos, float zPos)
+        {
+            return HeightMap.HeightStore[Sample(xPos, HeightMap.Width), Sample(zPos, HeightMap.Height)] * YScale;
+        }
+
         /// <summary>
         /// The height map interpolated between its four nearest samples, in world units; points off
         /// the map take the height of its nearest edge.
         /// </summary>
-        public float GetHeight(float xPos, float zPos)
-        {
-            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, 1) * YScale;
-        }
-
-        /// <summary>The height of the nearest sample, not interpolated.</summary>
         public float GetHeightEx(float xPos, float zPos)
         {
-            return HeightMap.HeightStore[Sample(xPos, HeightMap.Width), Sample(zPos, HeightMap.Height)] * YScale;
+            return GeoMipMapLevels.Interpolate(HeightMap.HeightStore, xPos / XZScale, zPos / XZScale, 1) * YScale;
         }
 
         /// <summary>The height of the mesh drawn this frame: interpolated on the covering patch's step.</summary>
