@@ -18,6 +18,12 @@ namespace Firefly.Entities.Terrain.GeoMipMap
     {
         #region Fields
 
+        /// <summary>
+        /// TerrainNode's variant for each of the levels' stitching values: its Up edge is its far
+        /// row (larger z), the levels' Up the near one, so Up and Down swap, and so do the corners.
+        /// </summary>
+        private static readonly int[] _stitchingVersions = { 0, 3, 2, 1, 4, 6, 5, 8, 7 };
+
         /// <summary>The nodes of each depth, indexed [x, z] in patches of that depth.</summary>
         private TerrainNode[][,] _nodes;
         private GeoMipMapLevels _levels;
@@ -211,8 +217,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
             if (!Camera.BoundingFrustum.Intersects(node.BoundingBox))
                 return;
 
-            // TerrainNode's Up edge is its far row (larger z), the levels' Up the near one.
-            node.StitchingVersion = new[] { 0, 3, 2, 1, 4, 6, 5, 8, 7 }[stitching];
+            node.StitchingVersion = _stitchingVersions[stitching];
             SortedNodeList.Add(node);
         }
 
