@@ -64,6 +64,8 @@ namespace Firefly.Tests
         public void ValuesComeBackInOrder()
         {
             ByteArrayBuilder builder = new ByteArrayBuilder();
+            // An empty array on an empty builder adds nothing.
+            builder.Append(new byte[0]);
             builder.Append(true);
             builder.Append('x');
             builder.Append(new[] { 'a', 'b' });

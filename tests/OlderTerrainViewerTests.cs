@@ -31,10 +31,13 @@ namespace Firefly.Tests
         [Fact]
         public void StartsInWireFrameWithOverlay()
         {
-            List<string> frames = GameRun.Run(new QuadTerrain.Game1(), new[] { Still }.Concat(GameRun.Repeat("", 2500)));
+            QuadTerrain.Game1 game = new QuadTerrain.Game1();
+            List<string> frames = GameRun.Run(game, new[] { Still }.Concat(GameRun.Repeat("", 2500)));
 
             Assert.Equal("WireFrame", GameRun.Fill(frames[0]));
             GameRun.AssertOverlay(frames, "3.50");
+            // The projection has the 1024x640 back buffer's aspect ratio.
+            Assert.Equal(1.6f, GameRun.Field<QuadTerrain.Camera>(game, typeof(QuadTerrain.Game1), "cCamera").aspectRatio);
         }
 
         [Fact]

@@ -71,6 +71,14 @@ namespace Firefly.Tests
 
             Task failing = Parallel.DoWork(() => { throw new InvalidOperationException("boom"); });
             Assert.Equal("boom", Assert.Throws<InvalidOperationException>(() => failing.Wait()).Message);
+
+            // A task made replicable after construction runs too.
+            int runs = 0;
+            Task replicated = new DelegateTask(() => Interlocked.Increment(ref runs)) { Replicable = true };
+            replicated.Start();
+            replicated.Wait();
+            Assert.Equal(TaskState.Completed, replicated.State);
+            Assert.True(runs > 0);
         }
 
         [Fact]
@@ -136,6 +144,32 @@ namespace Firefly.Tests
             Assert.True(continued.WaitOne(5000));
             Assert.Same(parent, antecedent);
 
+            // A continuation added after completion, or before the start, gets the antecedent too.
+            Task late = null;
+            ManualResetEvent lateRan = new ManualResetEvent(false);
+            parent.ContinueWith(t => { late = t; lateRan.Set(); });
+            Assert.True(lateRan.WaitOne(5000));
+            Assert.Same(parent, late);
+            Task first = new DelegateTask(() => { });
+            ManualResetEvent followed = new ManualResetEvent(false);
+            first.ContinueWith(t => followed.Set());
+            first.Start();
+            Assert.True(followed.WaitOne(5000));
+
+            // A child that finishes while its parent's action still runs does not complete the
+            // parent early. The action keeps running rather than blocking (see WaitAll below).
+            ManualResetEvent childDone = new ManualResetEvent(false), parentDone = new ManualResetEvent(false);
+            bool completedEarly = true;
+            Task busyParent = StartOnWorker(() =>
+            {
+                Parallel.DoWork(() => { childDone.Set(); });
+                System.Diagnostics.Stopwatch busy = System.Diagnostics.Stopwatch.StartNew();
+                while (!childDone.WaitOne(0) || busy.ElapsedMilliseconds < 50) { }
+                completedEarly = parentDone.WaitOne(0);
+            }, parentDone);
+            busyParent.Wait();
+            Assert.False(completedEarly);
+
             Task failing = StartOnWorker(() =>
             {
                 Parallel.DoWork(() => { throw new ArgumentException("child one"); });
@@ -167,6 +201,7 @@ namespace Firefly.Tests
         public void CancelledTaskDoesNotRun()
         {
             TaskManager.Initialize(1);
+            int counted = TaskManager.TaskCount;
             ManualResetEvent release = new ManualResetEvent(false);
             Task blocker = Parallel.DoWork(() => release.WaitOne());
             bool ran = false;
@@ -179,6 +214,8 @@ namespace Firefly.Tests
 
             Assert.False(ran);
             Assert.Equal(TaskState.Cancelled, cancelled.State);
+            // The cancelled task gave back the count its start took.
+            Assert.Equal(counted, TaskManager.TaskCount);
         }
 
         [Fact]
@@ -195,6 +232,13 @@ namespace Firefly.Tests
             Assert.Equal(0, TaskManager.TaskCount);
 
             TaskManager.Stop(false);
+            Assert.False(TaskManager.Initialized);
+
+            // A worker can stop the pool from inside a task.
+            TaskManager.Initialize(2);
+            ManualResetEvent stopped = new ManualResetEvent(false);
+            Parallel.DoWork(() => { TaskManager.Stop(true); stopped.Set(); });
+            Assert.True(stopped.WaitOne(5000));
             Assert.False(TaskManager.Initialized);
             Assert.Throws<RunTimeNotInitializedException>(() => TaskManager.ToArray());
             Assert.Throws<ArgumentOutOfRangeException>(() => TaskManager.Initialize(0));

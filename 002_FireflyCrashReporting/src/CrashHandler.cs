@@ -22,7 +22,12 @@ namespace Firefly.CrashReporting
 
 		public static void Stop()
 		{
-			_globalInstance.Dispose();
+			// Cleared, so a later Start installs the handlers again.
+			if( _globalInstance != null )
+			{
+				_globalInstance.Dispose();
+				_globalInstance = null;
+			}
 		}
 
 		private CrashHandler()

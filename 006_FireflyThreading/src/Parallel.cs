@@ -262,6 +262,7 @@ namespace Firefly.Threading {
 			};
 			
 			DoWork(call, true, false).Wait();
+			enumerator.Dispose();
 		}
 		
 		public static void ForEach<T>(IEnumerable<T> collection, Action<T, ParallelState> action) 
@@ -292,6 +293,7 @@ namespace Firefly.Threading {
 			};
 
 			DoWork(call, true, false).Wait();
+			enumerator.Dispose();
 		}
 
 		public static void ForEach<T, TState>(IEnumerable<T> collection, Action<T, ParallelState<TState>> action) 
@@ -320,6 +322,7 @@ namespace Firefly.Threading {
 			};
 			
 			DoWork(call, true, false).Wait();
+			enumerator.Dispose();
 		}
    }
 

@@ -107,10 +107,11 @@ namespace Firefly.Threading
                     Trace.Fail("Exception thrown from Task: " + this.ToString(), e.ToString());
                 }
 
-                // With unfinished children this returns without completing. The last child to
-                // finish completes the parent through EndExecution.
-                CheckCompletion();
+                // The claim is released first, so the check sees the action as finished. With
+                // unfinished children this returns without completing. The last child to finish
+                // completes the parent through EndExecution.
                 _executing = 0;
+                CheckCompletion();
                 return true;
             }
             else
@@ -218,7 +219,9 @@ namespace Firefly.Threading
                 _syncLock.Aquire();
 
                 // Ensures EndExecution, and its task-count decrement, runs at most once per start.
-                if (_state == TaskState.Completed || _state == TaskState.Cancelled)
+                // A child that finishes while this task's action still runs leaves completion to
+                // the action's own end.
+                if (_state == TaskState.Completed || _state == TaskState.Cancelled || _executing != 0)
                 {
                     return;
                 }
@@ -260,10 +263,10 @@ namespace Firefly.Threading
             {
                 _continueWithLock.Aquire();
 
-                // A continuation added late is started through Start() rather than Start(this).
+                // A continuation added late is started at once, with this task as its argument.
                 if (_state == TaskState.Completed)
                 {
-                    task.Start();
+                    task.Start(this);
                 }
                 else
                 {
@@ -313,18 +316,20 @@ namespace Firefly.Threading
                 // Cleared so that only the attach below sets a parent.
                 Parent = null;
 
-                // Balanced by the decrement in EndExecution.
+                // Balanced by the decrement in EndExecution, or in Cancel.
                 TaskManager.IncrementTaskCount();
 
-                if (_continueWith.HasValue)
-                {
-                    _continueWith.Value.Clear();
-                }
-
+                // Continuations added before the start stay; EndExecution runs and clears them.
                 int threads = 1;
 
                 if (Replicable)
                 {
+                    // A task made replicable after construction has no per-group flags yet.
+                    if (_replicableExecutions == null)
+                    {
+                        _replicableExecutions = new Dictionary<WorkGroup, bool>(TaskManager.WorkGroups.Length);
+                    }
+
                     for (int i = 0; i < TaskManager.WorkGroups.Length; i++)
                     {
                         _replicableExecutions[TaskManager.WorkGroups[i]] = false;
@@ -495,6 +500,11 @@ namespace Firefly.Threading
             try
             {
                 _syncLock.Aquire();
+                // A started task that has not completed gives back the count its Start took.
+                if (_state == TaskState.Started || _state == TaskState.Executing)
+                {
+                    TaskManager.DecrementTaskCount();
+                }
                 // Set whatever the current state. A running PerformAction is not interrupted.
                 _state = TaskState.Cancelled;
 

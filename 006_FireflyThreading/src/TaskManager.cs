@@ -191,7 +191,9 @@ namespace Firefly.Threading
 
                 // Stop all Workers
                 for (int i = 0; i < WorkGroups.Length; i++) {
-                    // Blocks until every worker thread has returned.
+                    // Blocks until every other worker thread has returned; a worker calling Stop
+                    // does not join itself.
+                    if (WorkGroups[i] == group) continue;
                     WorkGroups[i].Worker.Thread.Join();
                 }
 

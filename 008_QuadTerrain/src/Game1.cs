@@ -42,9 +42,6 @@ namespace QuadTerrain
             cCamera = new Camera();
             cCamera.cameraPosition = new Vector3(200.0f, 0.0f, 200.0f);
             cCamera.Pitch = -MathHelper.PiOver2;
-            // Computed from the device viewport before the back buffer is resized below, so it
-            // reflects the device's starting size, not necessarily screenWidth/screenHeight.
-            cCamera.aspectRatio = (float)Game1.graphics.GraphicsDevice.Viewport.Width / (float)Game1.graphics.GraphicsDevice.Viewport.Height;
             graphics.PreferMultiSampling = true;
             graphics.SynchronizeWithVerticalRetrace = false;
             
@@ -53,6 +50,9 @@ namespace QuadTerrain
             graphics.PreferredBackBufferWidth = screenWidth;
             graphics.PreferredBackBufferHeight = screenHeight;
             graphics.ApplyChanges();
+            // Computed from the device viewport once the back buffer has its screenWidth by
+            // screenHeight size.
+            cCamera.aspectRatio = (float)Game1.graphics.GraphicsDevice.Viewport.Width / (float)Game1.graphics.GraphicsDevice.Viewport.Height;
             // With variable time steps, movement and sun speed rely on elapsedTimingValue scaling,
             // not on a fixed frame rate.
             IsFixedTimeStep = false;

@@ -62,9 +62,8 @@ namespace Firefly.Compositors
             if (_millisecondsElapsed > 500)
             {
                 _framesPerSecond = (double)(_elapsedFrames / (_millisecondsElapsed / 1000));
-                // Only 500 is subtracted, so time past the window, 10 ms in the example, carries
-                // into the next window while its frames do not.
-                _millisecondsElapsed -= 500;
+                // The whole window was counted against its frames, so the next one starts at 0.
+                _millisecondsElapsed = 0;
                 _elapsedFrames = 0;
             }
         }

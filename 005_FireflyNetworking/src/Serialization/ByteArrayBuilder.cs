@@ -93,6 +93,10 @@ namespace Firefly.Networking.Serialization
 
         public virtual void Append(byte[] value)
         {
+            // Nothing to add; an empty builder keeps its null buffer, which Capacity 0 leaves.
+            if (value.Length == 0)
+                return;
+
             Capacity += value.Length;
 
             // After growing, the new bytes go at the tail, e.g. 4 bytes appended to a 6-byte
@@ -197,7 +201,8 @@ namespace Firefly.Networking.Serialization
         public override string ToString()
         {
             byte[] t = Buffer;
-            string cc = BitConverter.ToString(t);
+            // A builder with nothing appended gives empty text.
+            string cc = BitConverter.ToString(t ?? new byte[0]);
 
             return cc;
         }

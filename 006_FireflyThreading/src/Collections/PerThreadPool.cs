@@ -26,11 +26,16 @@ namespace Firefly.Threading.Collections
 
         public T Get() 
         {
-            if (!_items.ContainsKey(Thread.CurrentThread)) {
-                _items[Thread.CurrentThread] = new Queue<T>();
-            }
+            Queue<T> queue;
+            // The dictionary is shared by every thread, so it is only touched under its lock; each
+            // queue belongs to one thread.
+            lock (_items) {
+                if (!_items.ContainsKey(Thread.CurrentThread)) {
+                    _items[Thread.CurrentThread] = new Queue<T>();
+                }
 
-            Queue<T> queue = _items[Thread.CurrentThread];
+                queue = _items[Thread.CurrentThread];
+            }
 
             // An empty queue creates a fresh item instead of blocking, so the pool never limits
             // how many items exist.
@@ -42,10 +47,14 @@ namespace Firefly.Threading.Collections
 
         public void Return(T item) 
         {
-            if (!_items.ContainsKey(Thread.CurrentThread)) {
-                _items[Thread.CurrentThread] = new Queue<T>();
+            Queue<T> queue;
+            lock (_items) {
+                if (!_items.ContainsKey(Thread.CurrentThread)) {
+                    _items[Thread.CurrentThread] = new Queue<T>();
+                }
+                queue = _items[Thread.CurrentThread];
             }
-            _items[Thread.CurrentThread].Enqueue(item);
+            queue.Enqueue(item);
         }
     }
 }

@@ -59,11 +59,13 @@ namespace Firefly.Threading.Synchronisation
 
         /// <summary>
         /// Takes no count. When the count is zero, it blocks only until the next Release pulse.
+        /// The count is read under the lock, so a Release cannot pulse between the check and the
+        /// wait.
         /// </summary>
         public void Wait() 
         {
-            if (_refCount == 0) {
-                lock (_syncLock) {
+            lock (_syncLock) {
+                if (_refCount == 0) {
                     Monitor.Wait(_syncLock);
                 }
             }
@@ -71,8 +73,8 @@ namespace Firefly.Threading.Synchronisation
 
         public bool Wait(int millisecondTimeout) 
         {
-            if (_refCount == 0) {
-                lock (_syncLock) {
+            lock (_syncLock) {
+                if (_refCount == 0) {
                     // Returns false on timeout. With a nonzero count, it returns true at once.
                     return Monitor.Wait(_syncLock, millisecondTimeout);
                 }

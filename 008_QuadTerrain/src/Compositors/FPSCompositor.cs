@@ -31,12 +31,12 @@ namespace QuadTerrain.Compositors
       // stepped.
       _millisecondsElapsed += gameTime.ElapsedRealTime.TotalMilliseconds;
 
-      // Recomputed roughly twice a second; subtracting 500 keeps leftover time, so a 520 ms window
-      // starts the next one at 20 ms.
+      // Recomputed roughly twice a second; the whole window, such as 520 ms, is counted against
+      // its frames, so the next window starts at 0.
       if (_millisecondsElapsed > 500)
       {
         _framesPerSecond = _elapsedFrames / (_millisecondsElapsed / 1000.0);
-        _millisecondsElapsed = _millisecondsElapsed - 500;
+        _millisecondsElapsed = 0;
         _elapsedFrames = 0;
       }
     }

@@ -69,14 +69,13 @@ namespace Firefly.Compositors
             // add elapsed milliseconds
             _millisecondsElapsed += gameTime.ElapsedRealTime.TotalMilliseconds;
             // The rate is recomputed only once more than 500 ms have accumulated. For example, 30
-            // frames over 510 ms gives 30 / 0.51 = 58.82 FPS, and 10 ms carries into the next
-            // window while the frame count restarts at 0.
+            // frames over 510 ms gives 30 / 0.51 = 58.82 FPS, and the next window starts at 0.
             if (_millisecondsElapsed > 500) // update every half second
             {
                 // find FPS by find ratio of cur elapsedframes / seconds elapsed.
                 _framesPerSecond = _elapsedFrames / (_millisecondsElapsed / 1000);
-                // remove
-                _millisecondsElapsed -= 500;
+                // reset
+                _millisecondsElapsed = 0;
                 // reset
                 _elapsedFrames = 0;
             }
