@@ -73,5 +73,24 @@ namespace Firefly.Tests
             string fps = frames.Last().Split('|')[2].Trim().Substring("FPS: ".Length);
             Assert.True(double.Parse(fps, CultureInfo.InvariantCulture) > 0);
         }
+
+        /// <summary>
+        /// Asserts that the triangles of every stitching variant of a terrain patch, whose
+        /// indices run along rows of rowLength vertices, add up to the patch's side squared.
+        /// </summary>
+        public static void AssertVariantsCoverThePatch(int[][] variants, int side, int rowLength, object patch)
+        {
+            for (int variant = 0; variant < variants.Length; variant++)
+            {
+                int[] indices = variants[variant];
+                double area = 0;
+                for (int t = 0; t < indices.Length; t += 3)
+                {
+                    int a = indices[t], b = indices[t + 1], c = indices[t + 2];
+                    area += Math.Abs((b % rowLength - a % rowLength) * (c / rowLength - a / rowLength) - (c % rowLength - a % rowLength) * (b / rowLength - a / rowLength)) / 2.0;
+                }
+                Assert.True(side * side == area, patch + " variant " + variant + ": " + area);
+            }
+        }
     }
 }

@@ -105,6 +105,18 @@ namespace Firefly.Tests
             });
         }
 
+        [Fact]
+        public void EveryStitchingVariantCoversItsPatchOnce()
+        {
+            WithTerrain((terrain, camera) =>
+            {
+                // Patches that read their own 65-vertex block: the triangles of each variant add up
+                // to the patch's area, with no cell left out (the far row included) or drawn twice.
+                foreach (GeoMipMapNode node in terrain.NodeList.Cast<GeoMipMapNode>().Where(n => n.Scale <= 65))
+                    GameRun.AssertVariantsCoverThePatch(node.Indices, node.Scale - 1, 65, node.Position);
+            });
+        }
+
         /// <summary>True when the two patches share part of an edge.</summary>
         static bool Touch(GeoMipMapNode a, GeoMipMapNode b)
         {
@@ -144,6 +156,25 @@ namespace Firefly.Tests
                 Assert.Equal(0, terrain.RenderedPrimitives);
                 Assert.Empty(terrain.SortedNodeList);
             });
+        }
+
+        [Fact]
+        public void MapsAndShaderTakeWhatTheyAreGiven()
+        {
+            using (TerrainGame game = new TerrainGame(g =>
+            {
+                // A height map leaves the loaded texture to the content manager, which hands it out
+                // again to the next one.
+                new HeightMap(g.Content, "hill");
+                Assert.False(g.Content.Load<Texture2D>("hill").IsDisposed);
+                // A map longer than it is wide gets its normals, and a shader with textures left
+                // unset is disposed.
+                new NormalMap(g.GraphicsDevice, new HeightMap(new Texture2D(g.GraphicsDevice, 2, 3, 1, TextureUsage.None, SurfaceFormat.Color)), 1, 1);
+                new TerrainShader(g.Content.Load<Effect>("terrainShader")).Dispose();
+            }))
+            {
+                game.Run();
+            }
         }
 
         [Fact]

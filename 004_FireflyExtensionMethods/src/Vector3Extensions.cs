@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace Firefly.ExtensionMethods
@@ -10,7 +11,7 @@ namespace Firefly.ExtensionMethods
     {
 		/// <summary>
 		/// The receiver is not used. Expects exactly three comma-separated parts, as in "1,2,3",
-		/// parsed with the current culture.
+		/// with a dot for decimals whatever the culture.
 		/// </summary>
 		public static Vector3 Parse(this Vector3 obj, string value)
 		{
@@ -19,8 +20,8 @@ namespace Firefly.ExtensionMethods
 			// Any other part count gives Vector3.Zero, while a part that is not a number makes
 			// float.Parse throw.
 			if ((values != null) && (values.Length == 3))
-				return new Vector3(float.Parse(values[0]),
-					float.Parse(values[1]), float.Parse(values[2]));
+				return new Vector3(float.Parse(values[0], CultureInfo.InvariantCulture),
+					float.Parse(values[1], CultureInfo.InvariantCulture), float.Parse(values[2], CultureInfo.InvariantCulture));
 
 			return Vector3.Zero;
 		}

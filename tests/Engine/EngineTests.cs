@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Firefly.Components.Cameras;
 using Firefly.Compositors;
 using Firefly.Entities.Skies;
 using Firefly.Entities.Terrain.GeoMipMap;
+using Firefly.Entities.Water;
 using Firefly.Input;
 using Firefly.SceneManagement;
 using Firefly.Services;
@@ -66,21 +70,70 @@ namespace Firefly.Tests
             manager.Unload("B");
             Assert.Equal(-1, manager.ActiveSceneIndex);
             Assert.False(manager[1].Enabled || manager[1].Visible);
+
+            // The list tells where a scene went in, and that a clear removed everything.
+            List<NotifyCollectionChangedEventArgs> changes = new List<NotifyCollectionChangedEventArgs>();
+            manager.CollectionChanged += (sender, e) => changes.Add(e);
+            manager.Insert(1, new Scene(manager, SceneFile("C", FreeCamera)));
+            manager.Clear();
+            Assert.Equal(1, changes[0].NewStartingIndex);
+            Assert.Equal(NotifyCollectionChangedAction.Reset, changes[1].Action);
         }
 
         [Fact]
         public void SceneLoadsCameraSkyAndZoneFromItsFile()
         {
             string file = Path.GetTempFileName();
-            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("\"TestScene\"", "\"Loaded\"").Replace("\"ExtendedSkyDome\"", "\"SkyDome\""));
+            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("\"TestScene\"", "\"Loaded\"").Replace("\"ExtendedSkyDome\"", "\"SkyDome\"")
+                                        .Replace("<Pitch>0</Pitch>", "<Pitch>0.5</Pitch>").Replace("<DiffuseScale>1<", "<DiffuseScale>1.5<"));
             Scene scene = new Scene(Engine.Instance.SceneManager, file);
-            scene.Load();
+            // The file's numbers have a dot for decimals, also where the culture takes a comma.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                scene.Load();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+            CameraBase camera = (CameraBase)scene.ActiveCamera;
+            camera.Update(new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero));
 
             Assert.Equal("Loaded", scene.ID);
-            Assert.Equal(new Vector3(512, 100, 512), scene.ActiveCamera.Position);
+            Assert.Equal(new Vector3(512, 100, 512), camera.Position);
+            Assert.Equal(0.5f, camera.Pitch);
+            Assert.Equal(camera.View * camera.Projection, camera.WorldViewProjection);
             Assert.Equal(1.5f, ((SkyDome)scene.Sky).Theta);
+            Assert.Equal(1.5f, ((GeoMipMap)scene.ActiveZone.Terrain).Properties.DiffuseScale);
             Assert.Equal(257, scene.ActiveZone.Terrain.Width);
             Assert.NotNull(((Zone)scene.ActiveZone).Water);
+        }
+
+        [Fact]
+        public void WaterDrawsTheRefractionMapItIsGiven()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, File.ReadAllText("TestScene.xml").Replace("\"ExtendedSkyDome\"", "\"SkyDome\""));
+            Scene scene = new Scene(Engine.Instance.SceneManager, file);
+            scene.Load();
+            BasicWater water = (BasicWater)((Zone)scene.ActiveZone).Water;
+            GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero);
+            scene.ActiveCamera.Update(time);
+
+            RenderTarget2D supplied = new RenderTarget2D(Engine.Instance.GraphicsDevice, 8, 8, 1, SurfaceFormat.Color, MultiSampleType.None, 0);
+            water.SuppliedRefractionMap = true;
+            water.RefractionMap = supplied;
+            water.Update(time);
+            water.Draw(time);
+            Assert.Same(supplied.GetTexture(), water.Shader.RefractionMap);
+
+            // A second Dispose of its shader does nothing, and water that is wider than long is
+            // built too.
+            water.Shader.Dispose();
+            water.Shader.Dispose();
+            new BasicWater(new BasicWaterProperties { Width = 3, Height = 2, CellSpacing = 10 });
         }
 
         [Fact]
@@ -132,15 +185,24 @@ namespace Firefly.Tests
                 }
             }
             Assert.True(seams[0] > 0 && seams[1] > 0);
+
+            // The triangles of every variant of a patch that reads its own 257-vertex block add up
+            // to the patch's area: no cell is left out, the far row included, or drawn twice.
+            foreach (TerrainNode node in terrain.NodeList.Cast<TerrainNode>().Where(n => n.ScaleFactor <= 257))
+                GameRun.AssertVariantsCoverThePatch(node.Indices, node.ScaleFactor - 1, 257, node.Position);
         }
 
         [Fact]
         public void SceneWithoutACameraHasNoActiveCamera()
         {
-            Scene scene = new Scene(new SceneManager(), SceneFile("Empty", string.Empty));
+            Scene scene = new Scene(new SceneManager(), SceneFile("Empty", "<Zones><Zone /></Zones>"));
             scene.Load();
 
             Assert.Throws<NoCameraDefinedException>(() => scene.ActiveCamera);
+            // A zone without a terrain has no water either, and updates and draws nothing.
+            GameTime time = new GameTime(TimeSpan.Zero, TimeSpan.Zero, TimeSpan.Zero);
+            scene.ActiveZone.Update(time);
+            scene.ActiveZone.Draw(time);
         }
 
         [Fact]
@@ -264,15 +326,22 @@ namespace Firefly.Tests
                                         "mouse=10,10", "mouse=15,12", "", "wheel=120", "wheel=120");
 
             Assert.Equal(new[] { "1 axis {X:10 Y:10}", "2 axis {X:5 Y:2}", "4 wheel 120" }, calls);
+
+            // A mouse made with the cursor away from the origin measures its first move from there.
+            Mouse.SetPosition(30, 40);
+            Assert.Empty(Record((input, recorder) => input.MapMouseAxis(recorder), new InputManager(), "mouse=30,40"));
         }
 
         [Fact]
         public void GamePadButtonMapCallsItsProcessor()
         {
+            InputManager manager = new InputManager();
             List<string> calls = Record((input, recorder) => input.MapGamePadButton(PlayerIndex.One, new[] { GamePadButton.A }, recorder),
-                                        "pad=B", "pad=A", "pad=A", "pad=B");
+                                        manager, "pad=B", "pad=A", "pad=A", "pad=B");
 
             Assert.Equal(new[] { "2 pad down=True held=False", "3 pad down=True held=True", "4 pad down=False held=False" }, calls);
+            // After its update the pad still compares the last two frames.
+            Assert.True(manager.GamePadOne.WasButtonReleased(GamePadButton.A));
         }
 
         #endregion

@@ -9,7 +9,7 @@ namespace Firefly.Collections
 {
     /// <summary>
     /// List wrapper that raises CollectionChanged and a "Count" PropertyChanged after each change,
-    /// unless a BeginUpdate batch is open.
+    /// unless a BeginUpdate batch is open. Added and removed items carry their position.
     /// </summary>
     public abstract class ObservableList<T> : IObservableList<T>
     {
@@ -24,7 +24,8 @@ namespace Firefly.Collections
             
             
         /// <summary>
-        /// Suppressed while IsUpdating; EndUpdate then sends a single Reset in its place.
+        /// Suppressed while IsUpdating; EndUpdate then sends a single Reset and a "Count" change in
+        /// its place.
         /// </summary>
         protected void OnNotifyCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
@@ -66,7 +67,7 @@ namespace Firefly.Collections
         {
             _innerList.Insert(index, item);
                 
-            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item));       
+            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));       
             OnPropertyChanged("Count");
         }
             
@@ -75,7 +76,7 @@ namespace Firefly.Collections
             T item = _innerList[index];
             _innerList.RemoveAt(index);
                 
-            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));     
+            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));     
             OnPropertyChanged("Count");
         }
             
@@ -106,17 +107,11 @@ namespace Firefly.Collections
             
         virtual public void Clear()
         {
-            // Items are copied before clearing so the Remove event can report what was taken out.
-            List<T> removed = new List<T>();
-                
-            for (int i = 0; i < _innerList.Count; ++i)
-            {
-                removed.Add(_innerList[i]);
-            }
-                
             _innerList.Clear();
                 
-            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, removed));
+            // A Reset, which every listener accepts; a Remove of several items is refused by
+            // standard collection views.
+            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             OnPropertyChanged("Count");
         }
             
@@ -187,17 +182,9 @@ namespace Firefly.Collections
         
         void ICollection<T>.Clear()
         {
-            List<T> removed = new List<T>();
-			
-            for (int i = 0; i < _innerList.Count; ++i)
-            {
-                removed.Add(_innerList[i]);
-            }
-			
             _innerList.Clear();
 			
-            // The cast to IList selects the event constructor that takes a list of changed items.
-            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (IList)removed));
+            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             OnPropertyChanged("Count");
         }
         
@@ -225,9 +212,10 @@ namespace Firefly.Collections
         {
             if (_innerList.Contains(item))
             {
+                int index = _innerList.IndexOf(item);
                 _innerList.Remove(item);
 				
-                OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item));
+                OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, item, index));
                 OnPropertyChanged("Count");
 				
                 return true;
@@ -272,6 +260,8 @@ namespace Firefly.Collections
             IsUpdating = false;
                 
             OnUpdateComplete();
+            // Count changes were held back during the update.
+            OnPropertyChanged("Count");
         }
     }
 }

@@ -120,6 +120,9 @@ namespace Firefly.Components
 
         private void Dispose(bool disposing)
         {
+            // The effect made in LoadContent is released on the explicit path.
+            if (disposing && _wireframeEffect != null)
+                _wireframeEffect.Dispose();
             Disposed = true;
         }
 

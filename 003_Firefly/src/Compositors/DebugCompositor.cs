@@ -57,9 +57,9 @@ namespace Firefly.Compositors {
 		// Initializes the underlying collections and properties of the debug compositor.
 		private void Initialize(int spacing) {
 			Text = "Debug Information:";
-			// Count starts at 1 because the header line drawn at Position occupies the first row;
-			// auto-positioned panels are laid out from the second row down.
-			this.Count = 1;
+			// Count is the number of auto-positioned panels, which are laid out from the second row
+			// down, under the header line drawn at Position.
+			this.Count = 0;
 			this.Spacing = spacing;
 
 			// Create a new list for registering inner ICompositor components.
@@ -153,8 +153,8 @@ namespace Firefly.Compositors {
 				// Increment Count to represent the next line number automatically.
 				Count += 1;
 
-				// Self assign the position of the compositor
-				compositor.SetPosition(Position.X, Position.Y + SpriteFont.MeasureString("M").Y * (Count - 1) + Spacing);
+				// Self assign the position of the compositor, Spacing below each line.
+				compositor.SetPosition(Position.X, Position.Y + (SpriteFont.MeasureString("M").Y + Spacing) * Count);
 			}
 
 			// Wireframe the properties to the DebugCompositor's property values
@@ -174,9 +174,10 @@ namespace Firefly.Compositors {
 		/// Implementation of the <see cref="ICompositorCollection.Clear"/> method contract.
 		/// </summary>
 		public void Clear() {
-			// Count is left unchanged, so compositors registered after a Clear keep stepping down
-			// from the old last row instead of restarting under the header.
+			// Count restarts, so compositors registered after a Clear are placed under the header
+			// again.
 			_innerList.Clear();
+			Count = 0;
 		}
 	}
 }

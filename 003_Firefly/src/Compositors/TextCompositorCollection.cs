@@ -143,9 +143,10 @@ namespace Firefly.Compositors
         /// </summary>
         public void Clear()
         {
-            // Count is not reset here, so compositors added after clearing are placed below the
-            // old lines.
+            // Count goes back to the header line, so compositors added after clearing are placed
+            // under it again.
             _innerList.Clear();
+            Count = 1;
         }
     }
 }

@@ -38,6 +38,7 @@ namespace Firefly.Entities
         }
         public virtual void UnRegisterComponent(IComponent component) {
             Components.Remove(component);
+            component.Dispose();
         }
 
         #region IUpdateable Member

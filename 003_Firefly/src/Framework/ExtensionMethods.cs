@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace Firefly.Framework
@@ -21,14 +22,15 @@ namespace Firefly.Framework
 		/// <summary>
 		/// The value on which this is called is ignored; the string must hold exactly three
 		/// comma-separated numbers, otherwise Vector3.Zero is returned. For example "1,2,3" gives
-		/// (1,2,3). float.Parse uses the current culture and throws on text it cannot read.
+		/// (1,2,3). The numbers take a dot for decimals whatever the culture, and text that is
+		/// no number throws.
 		/// </summary>
 		public static Vector3 Parse(this Vector3 obj, string value)
 		{
 			string[] parts = value.Split(new char[]{ ','});
 			
 			if (parts != null && parts.Length == 3)
-				return new Vector3(float.Parse(parts[0]), float.Parse(parts[1]), float.Parse(parts[2]));
+				return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
 				
 			return Vector3.Zero;
 		}

@@ -131,8 +131,7 @@ namespace Firefly.Input
             CurrentDPadButtonsPressed = new List<GamePadDPadButton>();
             PreviousDPadButtonsPressed = new List<GamePadDPadButton>();
             // The device is polled once here so the pressed lists are filled before the first
-            // Update. PreviousState is left at its default, so a button held at startup counts as
-            // pressed on the first frame.
+            // Update, which takes this state as the previous one.
             CurrentState = GamePad.GetState(PlayerIndex);
             UpdateButtons();
             UpdateDPadButtons();
@@ -380,6 +379,9 @@ namespace Firefly.Input
         {
             if (Enabled)
             {
+                // The last state becomes the previous one here, not after the maps, so every Was
+                // and Delta query, during this update or after it, compares it with the new one.
+                PreviousState = CurrentState;
                 CurrentState = GamePad.GetState(PlayerIndex);
                 UpdateButtons();
                 UpdateDPadButtons();
@@ -436,10 +438,6 @@ namespace Firefly.Input
                     }
                 }
                         
-
-                // This must run after the maps are handled, because every Was and Delta query
-                // reads PreviousState as the last frame.
-                PreviousState = CurrentState;
 
                 base.Update(gameTime);
             }

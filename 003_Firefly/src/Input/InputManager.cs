@@ -252,12 +252,12 @@ namespace Firefly.Input
                 }
 
                 // Only "MouseScrollWheelMap" is recognised; bindings of any other type are
-                // skipped. The processor is cast with "as", so one that does not implement the
-                // scroll wheel interface is passed on as null.
+                // skipped, as is a processor that does not implement the scroll wheel interface.
                 switch (type)
                 {
                     case "MouseScrollWheelMap":
-                        MapMouseScrollWheel(processor as IMouseScrollWheelMapProcessor, action);
+                        if (processor is IMouseScrollWheelMapProcessor)
+                            MapMouseScrollWheel(processor as IMouseScrollWheelMapProcessor, action);
                         break;
                 }
             }

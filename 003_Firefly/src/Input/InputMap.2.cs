@@ -1,5 +1,3 @@
-using Firefly.Content;
-
 namespace Firefly.Input
 {
 	/// <summary>
@@ -18,5 +16,10 @@ namespace Firefly.Input
 		public MapType MapType { get; protected set; }
 			
 		public string Binding { get; protected set; }
+
+		/// <summary>
+		/// The binding under the name that IInputMap gives it.
+		/// </summary>
+		public string Action { get { return Binding; } set { Binding = value; } }
 	}
 }

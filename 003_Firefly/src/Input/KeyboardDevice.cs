@@ -36,8 +36,8 @@ namespace Firefly.Input
             : base()
         {
             DeviceType = HIDType.Keyboard;
-            // Only the current state is read here; the previous state keeps its default (no keys
-            // down) until the first update.
+            // Only the current state is read here; the first update takes it as the previous
+            // state.
             CurrentState = Keyboard.GetState();
         }
 
@@ -133,8 +133,10 @@ namespace Firefly.Input
         {
             if (Enabled)
             {
-                // The new state must be read before the maps are tested, because the maps compare
-                // current against previous state.
+                // The last state becomes the previous one as the new state is read, before the maps
+                // are tested, because the maps compare current against previous state. Both stay
+                // until the next update, so queries after it see this update's edges too.
+                PreviousState = CurrentState;
                 CurrentState = Keyboard.GetState();
                 
                 foreach (var map in InputMaps)
@@ -150,9 +152,6 @@ namespace Firefly.Input
                     }
                 }
 
-                // Previous state is stored only after processing, so each map sees this update's
-                // edge exactly once.
-                PreviousState = CurrentState;
                 base.Update(gameTime);
             }
         }

@@ -171,6 +171,9 @@ namespace Firefly.Input
         {
             if (Enabled)
             {
+                // The last state becomes the previous one, the first time the one read when the
+                // device was made. Both stay until the next update.
+                PreviousState = CurrentState;
                 //Read the current mouse state.
                 CurrentState = Mouse.GetState();
                 UpdateButtons();
@@ -184,9 +187,8 @@ namespace Firefly.Input
                     Mouse.SetPosition(v.Width / 2, Engine.Instance.GraphicsDevice.Viewport.Height / 2);
                 }
 
-                // Maps are checked after the buttons and state are refreshed but before
-                // PreviousState is overwritten. This keeps the pressed, released and delta tests
-                // comparing this update with the last one.
+                // Maps are checked after the buttons and state are refreshed, so the pressed,
+                // released and delta tests compare this update with the last one.
                 foreach (IInputMap map in InputMaps)
                 {
                     switch (map.MapType)
@@ -226,9 +228,6 @@ namespace Firefly.Input
 
                 }
 
-                //Store the present state as past.
-                PreviousState = CurrentState;
-                
                 // The base update only runs while enabled, so a disabled device does no base
                 // processing at all.
                 base.Update(gameTime);

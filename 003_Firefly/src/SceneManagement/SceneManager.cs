@@ -203,10 +203,11 @@ namespace Firefly.SceneManagement
         }
 
         /// <summary>
-        /// Draws only the active scene; DrawComplete is raised even when nothing was drawn.
+        /// Draws only the active scene, if there is one; DrawComplete is raised even when nothing
+        /// was drawn.
         /// </summary>
         public void Draw(GameTime gameTime) {
-            if (Visible == true)
+            if (Visible == true && _activeSceneIndex != -1)
             {
                 ActiveScene.Draw(gameTime);
             }

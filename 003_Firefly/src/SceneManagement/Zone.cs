@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 using Microsoft.Xna.Framework;
@@ -41,7 +42,8 @@ namespace Firefly.SceneManagement
 
         /// <summary>
         /// Each element read here must be present, or .Value throws a NullReferenceException. The
-        /// numbers are parsed with the current culture, so a bad value throws a FormatException.
+        /// numbers are written with a dot for decimals, whatever the culture, so a bad value
+        /// throws a FormatException.
         /// </summary>
         private void InitializeGeoMipMapTerrain(XElement terrain)
         {
@@ -57,9 +59,9 @@ namespace Firefly.SceneManagement
             props.BlackTexture = shader.Element("BlackTexture").Value;
             props.SunlightDirection = Vector3.Zero.Parse(shader.Element("SunlightDirection").Value);
             props.SunlightColor = Vector3.Zero.Parse(shader.Element("SunlightColor").Value);
-            props.DiffuseScale = float.Parse(shader.Element("DiffuseScale").Value);
-            props.DetailScale = float.Parse(shader.Element("DetailScale").Value);
-            props.DetailMapStrength = float.Parse(shader.Element("DetailMapStrength").Value);
+            props.DiffuseScale = float.Parse(shader.Element("DiffuseScale").Value, CultureInfo.InvariantCulture);
+            props.DetailScale = float.Parse(shader.Element("DetailScale").Value, CultureInfo.InvariantCulture);
+            props.DetailMapStrength = float.Parse(shader.Element("DetailMapStrength").Value, CultureInfo.InvariantCulture);
             // Fog density is fixed in code and is not read from the level description.
             props.FogDensity = 0.0003f;
             props.HeightMap = terrain.Element("HeightMap").Value;
@@ -114,11 +116,16 @@ namespace Firefly.SceneManagement
             Water.LoadContent();
         }
 
+        /// <summary>
+        /// The VertexPositionTexture layout both water callbacks set, made on their first call.
+        /// </summary>
+        private VertexDeclaration _vertexDeclaration;
+
         private void RefractionDelegate(GameTime gameTime)
         {
             // Sets the device to the VertexPositionTexture layout before the sky and terrain draw
-            // into the water's refraction. A new declaration is created on every call.
-            Engine.Instance.GraphicsDevice.VertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements);
+            // into the water's refraction. One declaration serves every call.
+            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration ?? (_vertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements));
             Scene.Sky.DrawRefraction(gameTime);
             Terrain.DrawRefraction(gameTime);
         }
@@ -126,7 +133,7 @@ namespace Firefly.SceneManagement
         {
             // The same layout is set before the mirrored draw, which uses the matrix the water
             // supplies.
-            Engine.Instance.GraphicsDevice.VertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements);
+            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration ?? (_vertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements));
             Scene.Sky.DrawReflection(gameTime, reflMatrix);
             Terrain.DrawReflection(gameTime, reflMatrix);
         }
@@ -137,7 +144,8 @@ namespace Firefly.SceneManagement
         public IGeoMipMap Terrain { get; protected set; }
         /// <summary>
         /// Without a Terrain element nothing is built. An unknown Type returns early, which leaves
-        /// Terrain and Water both null. A missing Type attribute throws on .Value.
+        /// Terrain and Water both null, and Update and Draw then pass over them. A missing Type
+        /// attribute throws on .Value.
         /// </summary>
         public void Load(XElement zoneElement)
         {
@@ -221,10 +229,9 @@ namespace Firefly.SceneManagement
         {
             if (Enabled)
             {
-                // Terrain is null-checked, but Water is called directly. Update therefore relies
-                // on Load having built a GeoMipMap terrain first.
+                // Both are null without a GeoMipMap terrain in the zone's description.
                 if (Terrain != null) Terrain.Update(gameTime);
-                Water.Update(gameTime);
+                if (Water != null) Water.Update(gameTime);
 
                 if (UpdateComplete != null)
                     UpdateComplete(this, gameTime);
@@ -335,9 +342,9 @@ namespace Firefly.SceneManagement
         {
             if (Visible)
             {
-                // As in Update, only Terrain is null-checked, and Water must already exist.
+                // As in Update, either may be missing.
                 if(Terrain!=null) Terrain.Draw(gameTime);
-                Water.Draw(gameTime);
+                if(Water!=null) Water.Draw(gameTime);
             }
 
             // This is raised even when the zone is not visible. UpdateComplete differs: it is

@@ -56,11 +56,11 @@ namespace Firefly.Shaders
 
         /// <summary>
         /// Only an explicit Dispose unloads content and disposes the effect; the finalizer skips
-        /// this because managed objects may already be finalized.
+        /// this because managed objects may already be finalized. A second Dispose does nothing.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            if (disposing && !Disposed)
             {
                 Engine.Instance.ContentManager.Unload(EffectName);
                 Effect.Dispose();

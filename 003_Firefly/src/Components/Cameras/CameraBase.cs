@@ -1,6 +1,7 @@
 namespace Firefly.Components.Cameras
 {
 	using Firefly.Framework;
+	using System.Globalization;
 	using Microsoft.Xna.Framework;
 	using System.Xml.Linq;
 	using Firefly;
@@ -61,7 +62,9 @@ namespace Firefly.Components.Cameras
 				Projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.ToRadians(FieldOfView), Engine.Instance.GraphicsDevice.Viewport.AspectRatio, NearClipPlane, FarClipPlane);
 				View = Matrix.CreateLookAt(Position, Position + Rotation.Forward, Vector3.Up);
 
-				World = Matrix.Identity * View * Projection;
+				// The camera places nothing, so its world is the identity; WorldViewProjection
+				// then applies View and Projection once.
+				World = Matrix.Identity;
 
 				// The frustum is remade each update from the same view and projection used for
 				// drawing.
@@ -287,17 +290,21 @@ namespace Firefly.Components.Cameras
 			{
 				switch (pitch)
 				{
+					// Pitch is set, not the rotation, since Update rebuilds the rotation from Yaw,
+					// Pitch and Roll.
 					case "Math.PI/2":
 					{
-						EulerRotation = new Vector3(EulerRotation.X, -MathHelper.PiOver2, EulerRotation.Z);
+						Pitch = -MathHelper.PiOver2;
 						break;
 					}
 					default:
 					{
-						// A non-numeric pitch leaves the rotation unchanged.
-						if (pitch.IsNumeric() == true)
+						// A non-numeric pitch leaves the rotation unchanged. The number is read with
+						// a dot for decimals whatever the culture.
+						float value;
+						if (float.TryParse(pitch, NumberStyles.Float, CultureInfo.InvariantCulture, out value) == true)
 						{
-							EulerRotation = new Vector3(EulerRotation.X, float.Parse(pitch), EulerRotation.Z);
+							Pitch = value;
 						}
 						break;
 					}

@@ -436,13 +436,15 @@ namespace Firefly.Components.Skies
             Engine.ContentManager.Unload("Textures/Skies/moonglow");
             Engine.ContentManager.Unload("Textures/Skies/starfield");
 
-            // These textures exist only after the first Draw has run, so unloading before that
-            // would throw.
-            _mieTexture.Dispose();
-            _rayleighTexture.Dispose();
+            // These textures exist only after the first Draw has run, so they are skipped before
+            // that.
+            _mieTexture?.Dispose();
+            _rayleighTexture?.Dispose();
             _mieRenderTarget.Dispose();
             _rayleighRenderTarget.Dispose();
             _vertexDeclaration.Dispose();
+            // LoadContent makes a new depth buffer each time.
+            _newDepthBuffer.Dispose();
         }
 
         /// <summary>

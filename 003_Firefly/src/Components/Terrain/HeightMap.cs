@@ -46,9 +46,8 @@ namespace Firefly.Components.Terrain {
 				}
 			}
 
-			// After the copy the texture is no longer needed and is disposed; heights can only be
-			// rebuilt by constructing a new HeightMap.
-			_texture.Dispose();
+			// After the copy only the reference is dropped: the texture stays with the content
+			// manager, which hands the same one to the next HeightMap of this asset.
 			_texture = null;
 			textureParameters = null;
 		}

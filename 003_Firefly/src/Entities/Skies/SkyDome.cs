@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 
 using Firefly.Collections;
@@ -634,27 +635,27 @@ namespace Firefly.Entities.Skies
                 Properties = new SkyDomeProperties();
 
                 // Every child read below must be present, because Element returns null for a
-                // missing child and reading .Value then throws. Numbers are parsed with the
-                // current culture's format.
-                Properties.CloudCover = float.Parse(element.Element("CloudCover").Value);
-                Properties.CloudSharpness = float.Parse(element.Element("CloudSharpness").Value);
+                // missing child and reading .Value then throws. Numbers are written with a dot
+                // for decimals, whatever the culture.
+                Properties.CloudCover = float.Parse(element.Element("CloudCover").Value, CultureInfo.InvariantCulture);
+                Properties.CloudSharpness = float.Parse(element.Element("CloudSharpness").Value, CultureInfo.InvariantCulture);
                 Properties.DomeSize = int.Parse(element.Element("DomeSize").Value);
-                Properties.Exposure = float.Parse(element.Element("Exposure").Value);
+                Properties.Exposure = float.Parse(element.Element("Exposure").Value, CultureInfo.InvariantCulture);
                 Properties.GlowTexture = element.Element("GlowTexture").Value;
-                Properties.InverseCloudVelocity = float.Parse(element.Element("InverseCloudVelocity").Value);
+                Properties.InverseCloudVelocity = float.Parse(element.Element("InverseCloudVelocity").Value, CultureInfo.InvariantCulture);
                 Properties.MoonTexture = element.Element("MoonTexture").Value;
                 Properties.NumberOfSamples = int.Parse(element.Element("NumberOfSamples").Value);
-                Properties.NumberOfTiles = float.Parse(element.Element("NumberOfTiles").Value);
+                Properties.NumberOfTiles = float.Parse(element.Element("NumberOfTiles").Value, CultureInfo.InvariantCulture);
                 Properties.RealTime = bool.Parse(element.Element("RealTime").Value);
                 Properties.StarfieldTexture = element.Element("StarfieldTexture").Value;
                 Properties.SunlightDirection = Vector3.Zero.Parse(element.Element("SunlightDirection").Value);
                 Properties.Wavelength = Vector3.Zero.Parse(element.Element("Wavelength").Value);
 
-                Properties.FogDensity = float.Parse(element.Element("FogDensity").Value);
+                Properties.FogDensity = float.Parse(element.Element("FogDensity").Value, CultureInfo.InvariantCulture);
                 Properties.FogColor = Vector3.Zero.Parse(element.Element("FogColor").Value);
 
-                Properties.Theta = float.Parse(element.Element("Theta").Value);
-                Properties.Phi = float.Parse(element.Element("Phi").Value);
+                Properties.Theta = float.Parse(element.Element("Theta").Value, CultureInfo.InvariantCulture);
+                Properties.Phi = float.Parse(element.Element("Phi").Value, CultureInfo.InvariantCulture);
 
                 // The same fields the properties constructor copies are mirrored here, so both
                 // ways of building the sky start from identical state.
@@ -689,15 +690,17 @@ namespace Firefly.Entities.Skies
         {
             if (disposing)
             {
-                // Content is unloaded before the textures, targets and shader are disposed.
+                // Content is unloaded before the textures, targets and shader are disposed. The
+                // scattering textures exist only once the sky has been drawn.
                 UnloadContent();
-                _mieTexture.Dispose();
-                _rayleighTexture.Dispose();
+                _mieTexture?.Dispose();
+                _rayleighTexture?.Dispose();
                 _mieRenderTarget.Dispose();
                 _rayleighRenderTarget.Dispose();
                 _vertexDeclaration.Dispose();
                 _moonTexture.Dispose();
                 _glowTexture.Dispose();
+                _newDepthBuffer.Dispose();
                 Shader.Dispose();
             }
 

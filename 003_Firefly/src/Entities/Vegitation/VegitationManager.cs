@@ -38,10 +38,9 @@ namespace Firefly.Entities.Vegitation
             {
                 for (int y = 0; y < treeMap.Height; ++y)
                 {
-                    // This reads the texture data column by column, using an index of y +
-                    // x*Height. GetData returns rows, so this matches only for square maps. Only
+                    // GetData returns the pixels row by row, so (x, y) sits at x + y*Width. Only
                     // the red channel is kept, in the range 0 to 255.
-                    treeMapFloatData[x, y] = treeMapData[y + x*treeMap.Height].R;
+                    treeMapFloatData[x, y] = treeMapData[x + y*treeMap.Width].R;
                 }
             }
 

@@ -90,11 +90,12 @@ namespace Firefly.Entities.Water
             GenerateGrid(Properties.Height, Properties.Width, Properties.CellSpacing, Properties.CellSpacing, Vector3.Zero,
                          out vertices, out indices);
 
-            for (var x = 0; x < Properties.Width; x++)
-                for (var y = 0; y < Properties.Height; y++)
+            for (var x = 0; x < Properties.Height; x++)
+                for (var y = 0; y < Properties.Width; y++)
                 {
-                    // Same layout as GenerateGrid's vertex order. On a 64×64 grid, x = 1 and y = 2
-                    // give index 66. Texture coordinates run from 0 to (n-1)/n.
+                    // Same layout as GenerateGrid's vertex order: x is the row, y the column. On a
+                    // 64×64 grid, x = 1 and y = 2 give index 66. Texture coordinates run from 0 to
+                    // (n-1)/n.
                     int index = x*Properties.Width + y;
                     verticies[index].Position = vertices[index];
                     verticies[index].TextureCoordinate = new Vector2(y/(float) Properties.Width,
@@ -240,10 +241,13 @@ namespace Firefly.Entities.Water
             // is still bound throws.
             _reflectionTexture = _reflectionMap.GetTexture();
 
-            // With a supplied refraction map, no refraction pass runs here and _refractionTexture
-            // keeps whatever it last held.
+            // With a supplied refraction map, no refraction pass runs here; the texture is read
+            // from the supplied target.
             if (SuppliedRefractionMap)
+            {
+                _refractionTexture = _refractionMap.GetTexture();
                 return;
+            }
 
             Engine.Instance.GraphicsDevice.SetRenderTarget(0, RefractionMap);
             Engine.Instance.GraphicsDevice.Clear(ClearOptions.Target | ClearOptions.DepthBuffer, waterColor, 1f, 1);
@@ -281,8 +285,10 @@ namespace Firefly.Entities.Water
             int quality = pp.MultiSampleQuality;
 
             // Square targets that match the back buffer's format and multisampling. They must
-            // exist before the first Update, which renders into them.
-            _refractionMap = new RenderTarget2D(Engine.Instance.GraphicsDevice, Properties.RenderTargetSize,
+            // exist before the first Update, which renders into them. A supplied refraction map is
+            // kept.
+            if (!SuppliedRefractionMap)
+                _refractionMap = new RenderTarget2D(Engine.Instance.GraphicsDevice, Properties.RenderTargetSize,
                                                 Properties.RenderTargetSize, 1, format, multi, quality);
 
             _reflectionMap = new RenderTarget2D(Engine.Instance.GraphicsDevice, Properties.RenderTargetSize,
@@ -374,6 +380,18 @@ namespace Firefly.Entities.Water
 
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                _vertexBuffer.Dispose();
+                _indexBuffer.Dispose();
+                _vertexDeclaration.Dispose();
+                // A supplied refraction map belongs to the code that supplied it.
+                if (_refractionMap != null && !SuppliedRefractionMap)
+                    _refractionMap.Dispose();
+                if (_reflectionMap != null)
+                    _reflectionMap.Dispose();
+            }
+
             Disposed = true;
         }
 

@@ -105,18 +105,11 @@ namespace Firefly.Collections
         /// </summary>
         public virtual void Clear()
         {
-            // The items are copied out before clearing, so the event can list everything that was
-            // removed. An empty list still raises a Remove event, with an empty list, and a Count
-            // change.
-            List<T> removed = new List<T>();
-            for (int x = 0; x < _innerList.Count; x++)
-            {
-                removed.Add(_innerList[x]);
-            }
+            // An empty list still raises the event and a Count change.
             _innerList.Clear();
-            // A Remove event with the whole list is sent here rather than a Reset, so listeners
-            // receive the actual removed items.
-            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, removed));
+            // A Reset, which every listener accepts; a Remove of several items is refused by
+            // standard collection views.
+            OnNotifyCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             OnPropertyChanged("Count");
         }
         /// <summary>
@@ -254,11 +247,12 @@ namespace Firefly.Collections
         protected void OnUpdateComplete()
         {
             // This Reset is raised even though IsUpdating has just been cleared, so listeners must
-            // rebuild from the whole list. PropertyChanged is not raised, so Count observers hear
-            // nothing after a bulk update.
+            // rebuild from the whole list. Count is announced too, since its changes were held
+            // back during the update.
             NotifyCollectionChangedEventArgs e = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset);
             if (CollectionChanged != null)
                 CollectionChanged(this, e);
+            OnPropertyChanged("Count");
         }
         /// <summary>
         /// Notify the framework that a property has changed. This method is used to update values in GUI elements that are listeninig.

@@ -208,6 +208,8 @@ namespace Firefly.Compositors
         public void Clear()
         {
             _innerList.Clear();
+            // Back to the heading row alone, so new children are laid out under it again.
+            Count = 1;
         }
 
         #endregion

@@ -15,6 +15,10 @@ namespace Firefly.Compositors
         /// Backing field for Game. The setter in the Firefly part rejects null.
         /// </summary>
         private Game _game;
+        /// <summary>
+        /// True when the SpriteBatch was passed in to a constructor rather than created here.
+        /// </summary>
+        private bool _sharedSpriteBatch;
         #endregion
 
         #region Fields (Firefly)
@@ -48,6 +52,7 @@ namespace Firefly.Compositors
             // Text starts empty, so nothing visible is drawn until Text is set.
             Text = String.Empty;
             Position = new Vector2(-1, -1);
+            FontColor = Color.White;
 
             // An empty name falls back to the Fonts/default asset.
             SpriteFont = InitializeSpriteFont(Game, String.Empty);
@@ -126,8 +131,9 @@ namespace Firefly.Compositors
             Position = position;
 
             SpriteFont = spriteFont;
-            // A passed-in batch is used as is and may be shared with other code. Dispose still
-            // disposes it.
+            // A passed-in batch is used as is and may be shared with other code, so Dispose leaves
+            // it to its owner.
+            _sharedSpriteBatch = spriteBatch != null;
             SpriteBatch = spriteBatch ?? new SpriteBatch(GraphicsDevice);
         }
         #endregion

@@ -31,9 +31,9 @@ namespace Firefly.Compositors
                 // UnloadContent runs before the batch is disposed, so overrides can still use
                 // SpriteBatch.
                 UnloadContent();
-                // Disposes the batch even when it was passed in, so a batch shared with other code
-                // ends here too.
-                SpriteBatch.Dispose();
+                // A batch passed in to a constructor is left to the code that shares it.
+                if (!_sharedSpriteBatch)
+                    SpriteBatch.Dispose();
             }
 
             // Set on both paths, including the finalizer path.

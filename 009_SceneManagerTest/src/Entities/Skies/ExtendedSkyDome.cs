@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.Linq;
 using Firefly;
 using Firefly.Entities.Skies;
@@ -87,26 +88,27 @@ namespace SceneManagerTest.Entities.Skies
                     //Load the SkyDomeProperties.
                     Properties = new SkyDomeProperties();
                     // Every child element below must be present, or Value throws on null, and the
-                    // numeric parses use the current culture and throw on bad text.
-                    Properties.CloudCover = float.Parse(element.Element("CloudCover").Value);
-                    Properties.CloudSharpness = float.Parse(element.Element("CloudSharpness").Value);
+                    // numbers, written with a dot for decimals whatever the culture, throw on bad
+                    // text.
+                    Properties.CloudCover = float.Parse(element.Element("CloudCover").Value, CultureInfo.InvariantCulture);
+                    Properties.CloudSharpness = float.Parse(element.Element("CloudSharpness").Value, CultureInfo.InvariantCulture);
                     Properties.DomeSize = Int32.Parse(element.Element("DomeSize").Value);
-                    Properties.Exposure = float.Parse(element.Element("Exposure").Value);
+                    Properties.Exposure = float.Parse(element.Element("Exposure").Value, CultureInfo.InvariantCulture);
                     Properties.GlowTexture = element.Element("GlowTexture").Value;
-                    Properties.InverseCloudVelocity = float.Parse(element.Element("InverseCloudVelocity").Value);
+                    Properties.InverseCloudVelocity = float.Parse(element.Element("InverseCloudVelocity").Value, CultureInfo.InvariantCulture);
                     Properties.MoonTexture = element.Element("MoonTexture").Value;
                     Properties.NumberOfSamples = Int32.Parse(element.Element("NumberOfSamples").Value);
-                    Properties.NumberOfTiles = float.Parse(element.Element("NumberOfTiles").Value);
+                    Properties.NumberOfTiles = float.Parse(element.Element("NumberOfTiles").Value, CultureInfo.InvariantCulture);
                     Properties.RealTime = Boolean.Parse(element.Element("RealTime").Value);
                     Properties.StarfieldTexture = element.Element("StarfieldTexture").Value;
                     // The Vector3 Parse extension returns the parsed vector; the new Vector3 only
                     // serves as the receiver.
                     Properties.SunlightDirection = new Vector3().Parse(element.Element("SunlightDirection").Value);
                     Properties.Wavelength = new Vector3().Parse(element.Element("Wavelength").Value);
-                    Properties.FogDensity = float.Parse(element.Element("FogDensity").Value);
+                    Properties.FogDensity = float.Parse(element.Element("FogDensity").Value, CultureInfo.InvariantCulture);
                     Properties.FogColor = new Vector3().Parse(element.Element("FogColor").Value);
-                    Properties.Theta = float.Parse(element.Element("Theta").Value);
-                    Properties.Phi = float.Parse(element.Element("Phi").Value);
+                    Properties.Theta = float.Parse(element.Element("Theta").Value, CultureInfo.InvariantCulture);
+                    Properties.Phi = float.Parse(element.Element("Phi").Value, CultureInfo.InvariantCulture);
 
                     // The parsed values are copied onto the live fields, since rendering reads
                     // those and not Properties.

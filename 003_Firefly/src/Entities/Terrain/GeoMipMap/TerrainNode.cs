@@ -151,9 +151,10 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                     for (var Hx = (int)Position.X; Hx < (int)Position.X + ((ScaleFactor - 1) - Step) + 1; Hx+= Step)
                     {
                         //Let's no check the outter edge, as we can't make a triangle from them
-                        if (Hy < HorizontalWidth - Step - _stitchingFactor && Hx < HorizontalDepth - Step)
+                        if (Hy < HorizontalWidth - Step && Hx < HorizontalDepth - Step)
                         {
                             var cornerstone = false;
+                            var stitched = false;
 
                             // Tile-local vertex index: column (Hx - xOffset) plus row (Hy -
                             // yOffset) times bufferSize, divided by _rootScale for the root
@@ -178,13 +179,14 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (i == STITCH_LEFT || i == STITCH_LEFTDOWN || i == STITCH_LEFTUP)
                                     {
+                                        // A stitched edge clears any cornerstone set by an earlier
+                                        // edge test for this quad, whether or not this quad emits a
+                                        // fan. That way a corner quad handled by a stitched edge is
+                                        // not also drawn as a regular quad.
+                                        cornerstone = false;
+                                        stitched = true;
                                         if (Hy % (Step * _stitchingFactor) == 0)
                                         {
-                                            // A fan that is emitted clears any cornerstone set by
-                                            // an earlier edge test for this quad. That way a
-                                            // corner quad handled by a stitched edge is not also
-                                            // drawn as a regular quad.
-                                            cornerstone = false;
 
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + (((Hy - _vertexBufferYOffset + (Step * _stitchingFactor)) * bufferSize)))/_rootScale);
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + Step + ((Hy - _vertexBufferYOffset + (Step)) * bufferSize))/_rootScale);
@@ -215,8 +217,8 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     else
                                     {
                                         // Edge not stitched in this variant, so the quad is drawn
-                                        // normally.
-                                        cornerstone = true;
+                                        // normally unless another edge stitched it.
+                                        cornerstone = !stitched;
                                     }
                                 }
                                 #endregion
@@ -228,9 +230,10 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (i == STITCH_RIGHTUP || i == STITCH_RIGHTDOWN || i == STITCH_RIGHT)
                                     {
+                                        cornerstone = false;
+                                        stitched = true;
                                         if (Hy % (Step * _stitchingFactor) == 0)
                                         {
-                                            cornerstone = false;
 
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + ((Hy - _vertexBufferYOffset + (Step)) * bufferSize))/_rootScale);
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + Step + ((Hy - _vertexBufferYOffset + (Step *_stitchingFactor) ) * bufferSize))/_rootScale);
@@ -253,7 +256,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = true;
+                                        cornerstone = !stitched;
                                     }
                                 }
                                 #endregion
@@ -264,9 +267,10 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (i == STITCH_RIGHTDOWN || i == STITCH_LEFTDOWN || i == STITCH_DOWN)
                                     {
+                                        cornerstone = false;
+                                        stitched = true;
                                         if (Hx % (Step * _stitchingFactor) == 0)
                                         {
-                                            cornerstone = false;
 
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset + Step) + ((Hy - _vertexBufferYOffset + Step) * bufferSize))/_rootScale);
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset + (Step *_stitchingFactor) ) + ((Hy - _vertexBufferYOffset) * bufferSize))/_rootScale);
@@ -289,7 +293,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = true;
+                                        cornerstone = !stitched;
                                     }
 
                                 }
@@ -301,10 +305,11 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     if (i == STITCH_LEFTUP || i == STITCH_UP || i == STITCH_RIGHTUP)
                                     {
 
+                                        cornerstone = false;
+                                        stitched = true;
                                         if(Hx % (Step * _stitchingFactor) == 0)
 
                                         {
-                                            cornerstone = false;
 
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + (Step *_stitchingFactor) + ((Hy - _vertexBufferYOffset + (Step)) * bufferSize))/_rootScale);
                                             indices.Add(Math.Abs((Hx - _vertexBufferXOffset) + Step + ((Hy - _vertexBufferYOffset) * bufferSize))/_rootScale);
@@ -327,7 +332,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = true;
+                                        cornerstone = !stitched;
                                     }
                                 }
                                 #endregion

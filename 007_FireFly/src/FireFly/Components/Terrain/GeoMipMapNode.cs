@@ -132,10 +132,11 @@ namespace Firefly.Components.Terrain
                     for (int i = (int)Position.X; i < (int)Position.X + (Scale - 1 - Step + 1); i += Step)
                     {
                         // Leaves out cells whose +Step or stitch reads would fall beyond the map.
-                        // The j bound keeps an extra _stitchingFactor of margin.
-                        if (j < HorizontalWidth - Step - _stitchingFactor && i < HorizontalDepth - Step)
+                        if (j < HorizontalWidth - Step && i < HorizontalDepth - Step)
                         {
-                            bool valid = false;
+                            // A cell that a stitched edge covers with its fans is not drawn whole, even
+                            // where the other edge through it is not stitched.
+                            bool valid = false, stitched = false;
                             // Local index = (x - xOffset) + (y - yOffset) * bufferSize, divided by
                             // _rootScale for the overview block. Example: x 70, y 3, offsets 64
                             // and 0, bufferSize 65 gives 6 + 195 = 201.
@@ -155,9 +156,10 @@ namespace Firefly.Components.Terrain
                                     if (z == (int)QuadPosition.Left || z == (int)QuadPosition.LeftDown ||
                                         z == (int)QuadPosition.LeftUp)
                                     {
+                                        valid = false;
+                                        stitched = true;
                                         if ((int)(j % (Step * _stitchingFactor)) == 0)
                                         {
-                                            valid = false;
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + (j + Step * 2 - _vertexBufferYOffset) * bufferSize) / _rootScale);
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + Step + (j - _vertexBufferYOffset + Step) * bufferSize) / _rootScale));
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + (j - _vertexBufferYOffset) * bufferSize) / _rootScale);
@@ -182,7 +184,7 @@ namespace Firefly.Components.Terrain
                                         }
                                     }
                                     else
-                                        valid = true;
+                                        valid = !stitched;
                                 }
                             // Right edge column, mirroring the left-edge fans.
                             if (i == (int)Position.X + (Scale - 1 - Step))
@@ -190,9 +192,10 @@ namespace Firefly.Components.Terrain
                                     if (z == (int)QuadPosition.Right || z == (int)QuadPosition.RightDown ||
                                         z == (int)QuadPosition.RightUp)
                                     {
+                                        valid = false;
+                                        stitched = true;
                                         if ((int)(j % (Step * _stitchingFactor)) == 0)
                                         {
-                                            valid = false;
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + (j - _vertexBufferYOffset + Step) * bufferSize) / _rootScale);
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + Step + (j - _vertexBufferYOffset + Step * 2) * bufferSize) / _rootScale));
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + Step + (j - _vertexBufferYOffset) * bufferSize) / _rootScale));
@@ -212,7 +215,7 @@ namespace Firefly.Components.Terrain
                                         }
                                     }
                                     else
-                                        valid = true;
+                                        valid = !stitched;
                                 }
                             // Top edge row. The fans step along i instead of j.
                             if (j <= (int)Position.Y)
@@ -220,9 +223,10 @@ namespace Firefly.Components.Terrain
                                     if (z == (int)QuadPosition.Up || z == (int)QuadPosition.LeftUp ||
                                         z == (int)QuadPosition.RightUp)
                                     {
+                                        valid = false;
+                                        stitched = true;
                                         if ((int)(i % (Step * _stitchingFactor)) == 0)
                                         {
-                                            valid = false;
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + Step + (j - _vertexBufferYOffset + Step) * bufferSize) / _rootScale));
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + (Step * 2) + (j - _vertexBufferYOffset) * bufferSize) / _rootScale);
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + (j - _vertexBufferYOffset) * bufferSize) / _rootScale);
@@ -242,7 +246,7 @@ namespace Firefly.Components.Terrain
                                         }
                                     }
                                     else
-                                        valid = true;
+                                        valid = !stitched;
                                 }
                             // Bottom edge row, mirroring the top edge.
                             if (j == (int)Position.Y + (Scale - 1 - Step))
@@ -250,9 +254,10 @@ namespace Firefly.Components.Terrain
                                     if (z == (int)QuadPosition.Down || z == (int)QuadPosition.RightDown ||
                                         z == (int)QuadPosition.LeftDown)
                                     {
+                                        valid = false;
+                                        stitched = true;
                                         if ((int)(i % (Step * _stitchingFactor)) == 0)
                                         {
-                                            valid = false;
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + Step * 2 + (j - _vertexBufferYOffset + Step) * bufferSize) / _rootScale));
                                             tempIndex.Add(Math.Abs(i - _vertexBufferXOffset + Step + (j - _vertexBufferYOffset) * bufferSize) / _rootScale);
                                             tempIndex.Add(Math.Abs((i - _vertexBufferXOffset + (j - _vertexBufferYOffset + Step) * bufferSize) / _rootScale));
@@ -273,7 +278,7 @@ namespace Firefly.Components.Terrain
                                         }
                                     }
                                     else
-                                        valid = true;
+                                        valid = !stitched;
                                 }
                             // Interior cells are always emitted as normal quads, whatever the
                             // variant.

@@ -22,8 +22,8 @@ namespace Firefly.Components.Terrain
         #region Constructors
 
         /// <summary>
-        /// Loads the texture through the ContentManager, copies its red channel into HeightStore
-        /// and disposes the texture once copied.
+        /// Loads the texture through the ContentManager and copies its red channel into
+        /// HeightStore. The texture stays with the ContentManager, which hands it out again.
         /// </summary>
         public HeightMap(ContentManager content, string heightMap)
             : this(content.Load<Texture2D>(heightMap))
@@ -64,9 +64,8 @@ namespace Firefly.Components.Terrain
                 }
             }
 
-            //Free up resources we no longer need.
-            _texture.Dispose();
-            // With _texture null, Dispose finds only the height array left to release.
+            // The texture belongs to whoever loaded it, so only the reference is dropped. With
+            // _texture null, Dispose finds only the height array left to release.
             _texture = null;
             heightMapData = null;
         }

@@ -53,9 +53,8 @@ namespace Firefly.Components.Terrain
                         normalColor.Y = (normal.Y + 1) / 2;
                         normalColor.Z = (normal.Z + 1) / 2;
 
-                        // Rows are strided by height, matching the width * height array only when
-                        // width equals height.
-                        normalData[x + z * height] = new Color(normalColor);
+                        // Rows are strided by width, as GetData and SetData lay out the pixels.
+                        normalData[x + z * width] = new Color(normalColor);
                     }
                     else
                     {
@@ -70,7 +69,7 @@ namespace Firefly.Components.Terrain
                         normalColor.Y = (normal.Y + 1) / 2;
                         normalColor.Z = (normal.Z + 1) / 2;
 
-                        normalData[x + z * height] = new Color(normalColor);
+                        normalData[x + z * width] = new Color(normalColor);
                     }
                     NormalStore[x, z] = normal;
                 }

@@ -19,12 +19,16 @@ namespace Firefly.Components.Terrain
             // must be set before any property is used. The parameter collection yields null for a
             // name the effect does not declare, and the call on that null then throws
             // NullReferenceException.
-            get { return Effect.Parameters["SunlightDirection"].GetValueVector3(); }
+            get
+            {
+                // The stored Y and Z are swapped back, so the value set is the value read.
+                Vector3 stored = Effect.Parameters["SunlightDirection"].GetValueVector3();
+                return new Vector3(stored.X, stored.Z, stored.Y);
+            }
             set
             {
-                // Y and Z are swapped before the value is stored, and the getter returns the
-                // stored value as it is. Setting (1, 2, 3) sends (1, 3, 2) to the effect, and
-                // reading the property back gives (1, 3, 2).
+                // Y and Z are swapped before the value is stored. Setting (1, 2, 3) sends
+                // (1, 3, 2) to the effect.
                 var newSunLight = value;
                 var temp = newSunLight.Z;
                 newSunLight.Z = newSunLight.Y;
@@ -241,16 +245,16 @@ namespace Firefly.Components.Terrain
         {
             // Textures are disposed only on the explicit path, because from the finalizer they may
             // already have been finalized. They are read back through the getters, so the textures
-            // disposed are the ones the effect holds at this moment.
+            // disposed are the ones the effect holds at this moment; one never set is skipped.
             if (disposing)
             {
-                RedTexture.Dispose();
-                BlueTexture.Dispose();
-                GreenTexture.Dispose();
-                BaseTexture.Dispose();
-                DetailTexture.Dispose();
-                NormalTexture.Dispose();
-                BlendTexture.Dispose();
+                RedTexture?.Dispose();
+                BlueTexture?.Dispose();
+                GreenTexture?.Dispose();
+                BaseTexture?.Dispose();
+                DetailTexture?.Dispose();
+                NormalTexture?.Dispose();
+                BlendTexture?.Dispose();
             }
 
             // Set on both the explicit and the finalizer path.
