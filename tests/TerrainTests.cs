@@ -167,10 +167,16 @@ namespace Firefly.Tests
                 // again to the next one.
                 new HeightMap(g.Content, "hill");
                 Assert.False(g.Content.Load<Texture2D>("hill").IsDisposed);
-                // A map longer than it is wide gets its normals, and a shader with textures left
-                // unset is disposed.
+                // A map longer than it is wide gets its normals.
                 new NormalMap(g.GraphicsDevice, new HeightMap(new Texture2D(g.GraphicsDevice, 2, 3, 1, TextureUsage.None, SurfaceFormat.Color)), 1, 1);
-                new TerrainShader(g.Content.Load<Effect>("terrainShader")).Dispose();
+                // A shader disposes the blend textures it was given and skips those left unset.
+                TerrainShader shader = new TerrainShader(g.Content.Load<Effect>("terrainShader"));
+                Texture2D[] blends = Enumerable.Range(0, 3).Select(n => new Texture2D(g.GraphicsDevice, 1, 1, 1, TextureUsage.None, SurfaceFormat.Color)).ToArray();
+                shader.RedTexture = blends[0];
+                shader.GreenTexture = blends[1];
+                shader.BlueTexture = blends[2];
+                shader.Dispose();
+                Assert.All(blends, blend => Assert.True(blend.IsDisposed));
             }))
             {
                 game.Run();

@@ -100,7 +100,8 @@ namespace Firefly.Threading
         // Periodically check the threads and see if they are ready to recieve tasks with non-recursive definitions.
         private static void MaintainWorkers() 
         {
-            while (!Closing) {
+            // A daemon replaced by a later Initialize ends too, even if it never saw Closing.
+            while (!Closing && _daemon == Thread.CurrentThread) {
                 // The 10 ms pass interval means a stalled worker is replaced after two consecutive
                 // sightings, roughly 10 to 20 ms.
                 Thread.Sleep(10); // Sleep time should approximately equal the response time of what SHOULD take

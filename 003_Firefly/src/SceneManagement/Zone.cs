@@ -31,6 +31,11 @@ namespace Firefly.SceneManagement
 
         private bool _visible = true;
         private int _drawOrder = 0;
+
+        /// <summary>
+        /// The VertexPositionTexture layout both water callbacks set, made on their first call.
+        /// </summary>
+        private VertexDeclaration _vertexDeclaration;
         #endregion
 
         #region Constructors
@@ -115,11 +120,6 @@ namespace Firefly.SceneManagement
             Water.Initialize(null, Scene);
             Water.LoadContent();
         }
-
-        /// <summary>
-        /// The VertexPositionTexture layout both water callbacks set, made on their first call.
-        /// </summary>
-        private VertexDeclaration _vertexDeclaration;
 
         private void RefractionDelegate(GameTime gameTime)
         {
