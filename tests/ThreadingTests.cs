@@ -234,12 +234,15 @@ namespace Firefly.Tests
             TaskManager.Stop(false);
             Assert.False(TaskManager.Initialized);
 
-            // A worker can stop the pool from inside a task.
+            // A worker can stop the pool from inside a task. Its thread ends once the task returns;
+            // it is joined, so the next pool does not start while it still runs.
             TaskManager.Initialize(2);
             ManualResetEvent stopped = new ManualResetEvent(false);
-            Parallel.DoWork(() => { TaskManager.Stop(true); stopped.Set(); });
+            Thread stopper = null;
+            Parallel.DoWork(() => { stopper = Thread.CurrentThread; TaskManager.Stop(true); stopped.Set(); });
             Assert.True(stopped.WaitOne(5000));
             Assert.False(TaskManager.Initialized);
+            Assert.True(stopper.Join(5000));
             Assert.Throws<RunTimeNotInitializedException>(() => TaskManager.ToArray());
             Assert.Throws<ArgumentOutOfRangeException>(() => TaskManager.Initialize(0));
         }

@@ -21,6 +21,11 @@ namespace Firefly.Threading
         /// threads currently inside PerformAction.
         /// </summary>
         private volatile int _executing;
+        /// <summary>
+        /// The threads inside PerformAction. While any is, a finishing child's completion check
+        /// leaves this task running.
+        /// </summary>
+        private volatile int _performing;
         private ManualResetEvent _wait;
 
         private SpinLock _syncLock;
@@ -68,13 +73,6 @@ namespace Firefly.Threading
             // The event starts signalled so that waiting on a task that was never started does not
             // block. Start resets it.
             _wait = new ManualResetEvent(true);
-
-            if (replicable)
-            {
-                // Holds one flag per work group recording whether that group has already run this
-                // start.
-                _replicableExecutions = new Dictionary<WorkGroup, bool>(TaskManager.WorkGroups.Length);
-            }
         }
 
         protected abstract void PerformAction();
@@ -96,6 +94,7 @@ namespace Firefly.Threading
                 }
                 _state = TaskState.Executing;
 
+                Interlocked.Increment(ref _performing);
                 try
                 {
                     PerformAction();
@@ -106,12 +105,12 @@ namespace Firefly.Threading
                     // The error is kept so that Wait can rethrow it.
                     Trace.Fail("Exception thrown from Task: " + this.ToString(), e.ToString());
                 }
+                Interlocked.Decrement(ref _performing);
 
-                // The claim is released first, so the check sees the action as finished. With
-                // unfinished children this returns without completing. The last child to finish
-                // completes the parent through EndExecution.
-                _executing = 0;
+                // With unfinished children this returns without completing. The last child to
+                // finish completes the parent through EndExecution.
                 CheckCompletion();
+                _executing = 0;
                 return true;
             }
             else
@@ -147,6 +146,7 @@ namespace Firefly.Threading
 
             _state = TaskState.Executing;
 
+            Interlocked.Increment(ref _performing);
             try
             {
                 PerformAction();
@@ -156,6 +156,7 @@ namespace Firefly.Threading
                 // A later failure overwrites an earlier one.
                 Error = e;
             }
+            Interlocked.Decrement(ref _performing);
 
             if (Interlocked.Decrement(ref _executing) == 0)
             {
@@ -221,7 +222,7 @@ namespace Firefly.Threading
                 // Ensures EndExecution, and its task-count decrement, runs at most once per start.
                 // A child that finishes while this task's action still runs leaves completion to
                 // the action's own end.
-                if (_state == TaskState.Completed || _state == TaskState.Cancelled || _executing != 0)
+                if (_state == TaskState.Completed || _state == TaskState.Cancelled || _performing != 0)
                 {
                     return;
                 }
@@ -324,7 +325,9 @@ namespace Firefly.Threading
 
                 if (Replicable)
                 {
-                    // A task made replicable after construction has no per-group flags yet.
+                    // Holds one flag per work group recording whether that group has already run
+                    // this start. It is made on the first replicable start, so a task made
+                    // replicable after construction gets it too.
                     if (_replicableExecutions == null)
                     {
                         _replicableExecutions = new Dictionary<WorkGroup, bool>(TaskManager.WorkGroups.Length);
