@@ -33,7 +33,7 @@ namespace Firefly.SceneManagement
         private int _drawOrder = 0;
 
         /// <summary>
-        /// The VertexPositionTexture layout both water callbacks set, made on their first call.
+        /// The VertexPositionTexture layout both water callbacks set, made with the water.
         /// </summary>
         private VertexDeclaration _vertexDeclaration;
         #endregion
@@ -112,6 +112,7 @@ namespace Firefly.SceneManagement
             waterProps.VerticalOffset = 50.5f;
 
             Water = new BasicWater(waterProps);
+            _vertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements);
             // Both callbacks are set before Initialize and LoadContent, so they are already in
             // place once the water is set up.
             Water.RefractionDelegate = RefractionDelegate;
@@ -125,7 +126,7 @@ namespace Firefly.SceneManagement
         {
             // Sets the device to the VertexPositionTexture layout before the sky and terrain draw
             // into the water's refraction. One declaration serves every call.
-            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration ?? (_vertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements));
+            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration;
             Scene.Sky.DrawRefraction(gameTime);
             Terrain.DrawRefraction(gameTime);
         }
@@ -133,7 +134,7 @@ namespace Firefly.SceneManagement
         {
             // The same layout is set before the mirrored draw, which uses the matrix the water
             // supplies.
-            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration ?? (_vertexDeclaration = new VertexDeclaration(Engine.Instance.GraphicsDevice, VertexPositionTexture.VertexElements));
+            Engine.Instance.GraphicsDevice.VertexDeclaration = _vertexDeclaration;
             Scene.Sky.DrawReflection(gameTime, reflMatrix);
             Terrain.DrawReflection(gameTime, reflMatrix);
         }

@@ -26,16 +26,7 @@ namespace Firefly.Threading.Collections
 
         public T Get() 
         {
-            Queue<T> queue;
-            // The dictionary is shared by every thread, so it is only touched under its lock; each
-            // queue belongs to one thread.
-            lock (_items) {
-                if (!_items.ContainsKey(Thread.CurrentThread)) {
-                    _items[Thread.CurrentThread] = new Queue<T>();
-                }
-
-                queue = _items[Thread.CurrentThread];
-            }
+            Queue<T> queue = CurrentThreadQueue();
 
             // An empty queue creates a fresh item instead of blocking, so the pool never limits
             // how many items exist.
@@ -47,14 +38,21 @@ namespace Firefly.Threading.Collections
 
         public void Return(T item) 
         {
-            Queue<T> queue;
+            CurrentThreadQueue().Enqueue(item);
+        }
+
+        /// <summary>
+        /// The calling thread's queue, made on its first use. The dictionary is shared by every
+        /// thread, so it is only touched under its lock; each queue belongs to one thread.
+        /// </summary>
+        private Queue<T> CurrentThreadQueue()
+        {
             lock (_items) {
                 if (!_items.ContainsKey(Thread.CurrentThread)) {
                     _items[Thread.CurrentThread] = new Queue<T>();
                 }
-                queue = _items[Thread.CurrentThread];
+                return _items[Thread.CurrentThread];
             }
-            queue.Enqueue(item);
         }
     }
 }
