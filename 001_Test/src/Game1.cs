@@ -23,7 +23,7 @@ namespace Test
         private SpriteBatch _spriteBatch;
         private Camera _camera;
         private QuadTerrain _quadTerrain;
-        private VertexDeclaration m_vertexDeclaration;
+        private VertexDeclaration _vertexDeclaration;
         private DebugCompositor _debugCompositor;
         private InputManager _inputManager;
         private readonly int _screenWidth = 1024;
@@ -38,7 +38,7 @@ namespace Test
         /// <summary>
         /// Sun orbit angle in radians. It grows without bound; Sin and Cos wrap it.
         /// </summary>
-        private float iii = 0;
+        private float _sunAngle = 0;
         #endregion
         public Game1()
         {
@@ -114,7 +114,7 @@ namespace Test
             // Enabled, so that Update counts the frames of the FPS line.
             _debugCompositor.Enabled = true;
 
-            m_vertexDeclaration=new VertexDeclaration(GraphicsDevice,VertexPosition.VertexElements);
+            _vertexDeclaration=new VertexDeclaration(GraphicsDevice,VertexPosition.VertexElements);
 
             _fillMode = FillMode.Solid;
         }
@@ -144,15 +144,15 @@ namespace Test
 
                 // At 0.002 rad per 10 ms the angle gains 0.2 rad per second, so one full orbit
                 // takes about 31 s.
-                iii += 0.002f * _elapsedTime;
-                float x = (float)Math.Sin(iii);
-                float z = (float)Math.Cos(iii);
-                Vector3 tempsun = new Vector3(x, 0.6f, z);
+                _sunAngle += 0.002f * _elapsedTime;
+                float x = (float)Math.Sin(_sunAngle);
+                float z = (float)Math.Cos(_sunAngle);
+                Vector3 sunDirection = new Vector3(x, 0.6f, z);
                 // The unnormalized length is sqrt(1 + 0.36) ≈ 1.166, so the sun keeps a fixed
                 // height of y ≈ 0.51 while circling.
-                tempsun = Vector3.Normalize(tempsun);
+                sunDirection = Vector3.Normalize(sunDirection);
 
-                _quadTerrain.Shader.SunlightDirection = tempsun;
+                _quadTerrain.Shader.SunlightDirection = sunDirection;
 
                 _camera.Update(gameTime);
                 _inputManager.Update(gameTime);
@@ -171,9 +171,8 @@ namespace Test
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Draw(GameTime gameTime)
         {
-            var device = _graphicsManager.GraphicsDevice;
             // The vertex declaration is set every frame before any drawing.
-            device.VertexDeclaration = m_vertexDeclaration;
+            _graphicsManager.GraphicsDevice.VertexDeclaration = _vertexDeclaration;
 
             GraphicsDevice.Clear(Color.Black);
 
