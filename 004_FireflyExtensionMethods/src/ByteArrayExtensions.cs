@@ -71,10 +71,9 @@ namespace Firefly.ExtensionMethods
                     bytes[7] = obj[3];
                 }
 
-                UInt64 en = BitConverter.ToUInt64(bytes, 0);
-                UInt64 de = (UInt64) IPAddress.NetworkToHostOrder((Int64) en);
+                Int64 networkOrder = BitConverter.ToInt64(bytes, 0);
 
-                return new IPAddress((Int64) de);
+                return new IPAddress(IPAddress.NetworkToHostOrder(networkOrder));
             }
 
             return IPAddress.None;

@@ -16,21 +16,21 @@ namespace Firefly.ExtensionMethods
             {
                 byte[] b = obj.GetAddressBytes();
 
-                UInt64 ul = (UInt64)((b[0] << 24) | (b[1] << 16) | (b[2] << 8) | b[3]);
-                UInt64 ip = (UInt64)IPAddress.HostToNetworkOrder((Int64)ul);
+                UInt64 hostOrder = (UInt64)((b[0] << 24) | (b[1] << 16) | (b[2] << 8) | b[3]);
+                Int64 networkOrder = IPAddress.HostToNetworkOrder((Int64)hostOrder);
 
                 // Takes bytes 7 down to 4 of the swapped 64-bit value, which hold the original
                 // 32-bit value in reversed order.
-                byte[] bytes = BitConverter.GetBytes(ip);
-                byte[] b64 = new byte[4];
+                byte[] bytes = BitConverter.GetBytes(networkOrder);
+                byte[] networkOrderBytes = new byte[4];
                 {
-                    b64[0] = bytes[7];
-                    b64[1] = bytes[6];
-                    b64[2] = bytes[5];
-                    b64[3] = bytes[4];
+                    networkOrderBytes[0] = bytes[7];
+                    networkOrderBytes[1] = bytes[6];
+                    networkOrderBytes[2] = bytes[5];
+                    networkOrderBytes[3] = bytes[4];
                 }
 
-                return b64;
+                return networkOrderBytes;
             }
 
             return null;
@@ -44,9 +44,7 @@ namespace Firefly.ExtensionMethods
             // for null and for IPAddress.None.
             if (obj != IPAddress.None && obj != null)
             {
-                byte[] b = obj.GetAddressBytes();
-
-                return b;
+                return obj.GetAddressBytes();
             }
 
             return null;

@@ -15,8 +15,7 @@ namespace Firefly.ExtensionMethods
 		/// </summary>
 		public static byte[] ToHexByteArray(this string obj)
 		{
-			bool b1 = (obj.Length % 2) == 0;
-			if (!b1)
+			if (obj.Length % 2 != 0)
 			{
 				return null;
 			}
