@@ -84,11 +84,11 @@ namespace Firefly.Networking
         {
             while (_running)
             {
-                UdpPacketBuffer _buffer = null;
+                UdpPacketBuffer packetBuffer = null;
 
                 try
                 {
-                    _buffer = AllocatePacketBuffer();
+                    packetBuffer = AllocatePacketBuffer();
 
                     // Polling Available with a 1 ms sleep lets the loop see Stop clear _running
                     // instead of staying blocked in ReceiveFrom.
@@ -102,14 +102,14 @@ namespace Firefly.Networking
 
                     // The sender's address is written into the pooled buffer's EndPoint but is not
                     // passed on with the data.
-                    int byteCount = _socket.ReceiveFrom(_buffer.Buffer, 0, UdpPacketBuffer.BufferSize, SocketFlags.None, ref _buffer.EndPoint);
+                    int byteCount = _socket.ReceiveFrom(packetBuffer.Buffer, 0, UdpPacketBuffer.BufferSize, SocketFlags.None, ref packetBuffer.EndPoint);
 
                     if (byteCount > 0)
                     {
                         // The bytes are copied out because the pooled buffer is cleared and reused
                         // as soon as this pass ends.
                         byte[] buffer = new byte[byteCount];
-                        System.Array.Copy(_buffer.Buffer, buffer, buffer.Length);
+                        System.Array.Copy(packetBuffer.Buffer, buffer, buffer.Length);
 
                         lock (_messageQueue)
                         {
@@ -123,8 +123,8 @@ namespace Firefly.Networking
                 { }
                 finally
                 {
-                    if (_buffer != null)
-                        ReleasePacketBuffer(_buffer);
+                    if (packetBuffer != null)
+                        ReleasePacketBuffer(packetBuffer);
                 }
             }
         }
@@ -215,7 +215,7 @@ namespace Firefly.Networking
                     _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     _socket.Bind(endPoint);
 
-                    // Socket recieve timeout set to 500 milliseconds
+                    // Socket receive timeout set to 500 milliseconds
                     _socket.ReceiveTimeout = 500;
                 }
 
@@ -255,7 +255,7 @@ namespace Firefly.Networking
                 // Wait for the receive messages thread to die
                 _receiveMessagesThread.Join();
 
-                // PUlse the message queue to release any threads waiting on the message queue
+                // Pulse the message queue to release any threads waiting on the message queue
                 lock (_messageQueue)
                 {
                     // Without this pulse, a dispatch thread blocked in Monitor.Wait on an empty

@@ -74,7 +74,6 @@ namespace Firefly.Networking
         /// </summary>
         public void Clear()
         {
-            this.Buffer = null;
             this.Buffer = new byte[UdpPacketBuffer.BufferSize];
             this.EndPoint = new IPEndPoint(IPAddress.Any, 0);
         }

@@ -27,7 +27,7 @@ namespace Firefly.Networking.Serialization
                 if (value < Length)
                     throw new ArgumentOutOfRangeException("Capacity", _capacity, "The value specified for a set operation is less than the current length of this instance.");
 
-                else if (value == 0 && Length == 0)//clear!!!!!
+                else if (value == 0 && Length == 0)// clear
                     Buffer = null;
 
                 else if (value < MaxCapacity)
@@ -36,11 +36,10 @@ namespace Firefly.Networking.Serialization
                     // resize; an empty builder just gets a fresh array.
                     if (Length > 0)
                     {
-                        byte[] temp = new byte[value];
+                        byte[] resized = new byte[value];
 
-                        Array.Copy(Buffer, temp, Buffer.Length);
-                        Buffer = null;
-                        Buffer = temp;
+                        Array.Copy(Buffer, resized, Buffer.Length);
+                        Buffer = resized;
                     }
 
                     else
@@ -119,12 +118,10 @@ namespace Firefly.Networking.Serialization
         /// </summary>
         public virtual void Append(char[] value)
         {
-            byte[] tempb =  value.ToByteArray();
-            
-            int count = value.Length;
+            byte[] bytes = value.ToByteArray();
 
-            Append(count);
-            Append(tempb);
+            Append(value.Length);
+            Append(bytes);
         }
         public virtual void Append(decimal value)
         {
@@ -150,10 +147,10 @@ namespace Firefly.Networking.Serialization
         public virtual void Append(String value)
         {
             UnicodeEncoding encoding = new UnicodeEncoding();
-            byte[] temp = encoding.GetBytes(value);
+            byte[] bytes = encoding.GetBytes(value);
 
-            Append(temp.Length);
-            Append(temp);
+            Append(bytes.Length);
+            Append(bytes);
         }
         /// <summary>
         /// Pads the text into a fixed block of blockLength bytes; text longer than the block makes
@@ -161,14 +158,14 @@ namespace Firefly.Networking.Serialization
         /// </summary>
         public virtual void Append(string value, int blockLength)
         {
-            byte[] temp = new byte[blockLength];
+            byte[] block = new byte[blockLength];
             UnicodeEncoding encoding = new UnicodeEncoding();
 
-            byte[] ss = encoding.GetBytes(value);
-            ss.CopyTo(temp, 0);
+            byte[] bytes = encoding.GetBytes(value);
+            bytes.CopyTo(block, 0);
 
             Append(blockLength);
-            Append(temp);
+            Append(block);
         }
         public virtual void Append(ushort value)
         {
@@ -200,11 +197,8 @@ namespace Firefly.Networking.Serialization
         }
         public override string ToString()
         {
-            byte[] t = Buffer;
             // A builder with nothing appended gives empty text.
-            string cc = BitConverter.ToString(t ?? new byte[0]);
-
-            return cc;
+            return BitConverter.ToString(Buffer ?? new byte[0]);
         }
     }
 
