@@ -452,10 +452,10 @@ namespace Firefly.Threading
                 task = workGroup.GetTask();
                 if (task != null)
                 {
-                    Task temp = workGroup.Worker.CurrentTask;
+                    Task previous = workGroup.Worker.CurrentTask;
                     workGroup.Worker.CurrentTask = task;
                     task.Execute();
-                    workGroup.Worker.CurrentTask = temp;
+                    workGroup.Worker.CurrentTask = previous;
                 }
             }
         }

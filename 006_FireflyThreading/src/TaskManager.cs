@@ -1,6 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
-using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Windows.Forms;
@@ -52,7 +50,7 @@ namespace Firefly.Threading
         {
             // At least one worker thread is required.
             if (numberOfThreads < 1) {
-                throw new ArgumentOutOfRangeException("numWorkerthreads", "cannot be < 1");
+                throw new ArgumentOutOfRangeException("numberOfThreads", "cannot be < 1");
             }
             // Re-initialising first stops the current pool and waits on its tasks.
             if (Initialized)
@@ -77,12 +75,12 @@ namespace Firefly.Threading
 
             // Same for backup threads, but without workgroups;
             for (int i = 0; i < numberOfThreads; i++) {
-                var b = new Worker();
+                var backupWorker = new Worker();
                 // Backup threads map to null, so FindMyGroup gives them no group, the same as for
                 // outside threads.
-                WorkGroupLookUp[b.Thread] = null;
-                _backupWorkers.Enqueue(b);
-                b.Start();
+                WorkGroupLookUp[backupWorker.Thread] = null;
+                _backupWorkers.Enqueue(backupWorker);
+                backupWorker.Start();
             }
 
             // Every group and backup is registered before any worker starts, so a starting worker
@@ -210,7 +208,7 @@ namespace Firefly.Threading
             while (WorkDone(workGroup) == false) {
                 for (int i = 0; i < WorkGroups.Length; i++) { // No need to use task manager tls lookup;
                     if (WorkGroups[i] == workGroup) continue;
-                    Task task = (WorkGroups[i].Worker.CurrentTask);
+                    Task task = WorkGroups[i].Worker.CurrentTask;
                     if (task != null) task.Wait();
                 }
             }        

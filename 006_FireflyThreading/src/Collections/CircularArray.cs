@@ -37,19 +37,19 @@ namespace Firefly.Threading.Collections
         }
 
         /// <summary>
-        /// Copies logical indices t up to b into an array twice the size, so each item keeps its
-        /// logical index.
+        /// Copies logical indices top up to bottom into an array twice the size, so each item keeps
+        /// its logical index.
         /// </summary>
-        public CircularArray<T> Grow(long b, long t)
+        public CircularArray<T> Grow(long bottom, long top)
         {
-            CircularArray<T> e = new CircularArray<T>(this._logSize + 1);
+            CircularArray<T> grown = new CircularArray<T>(this._logSize + 1);
 
-            for (long i = t; i < b; i++)
+            for (long i = top; i < bottom; i++)
             {
-                e[i] = this[i];
+                grown[i] = this[i];
             }
 
-            return e;
+            return grown;
         }
     }
 }
