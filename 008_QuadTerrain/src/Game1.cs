@@ -52,7 +52,7 @@ namespace QuadTerrain
             graphics.ApplyChanges();
             // Computed from the device viewport once the back buffer has its screenWidth by
             // screenHeight size.
-            cCamera.aspectRatio = (float)Game1.graphics.GraphicsDevice.Viewport.Width / (float)Game1.graphics.GraphicsDevice.Viewport.Height;
+            cCamera.aspectRatio = (float)graphics.GraphicsDevice.Viewport.Width / graphics.GraphicsDevice.Viewport.Height;
             // With variable time steps, movement and sun speed rely on elapsedTimingValue scaling,
             // not on a fixed frame rate.
             IsFixedTimeStep = false;
@@ -73,7 +73,7 @@ namespace QuadTerrain
             spriteBatch = new SpriteBatch(GraphicsDevice);
 
             Texture2D heightmap = Content.Load<Texture2D>("hmap_10243");
-            haetten = Content.Load<SpriteFont>("basic");
+            basicFont = Content.Load<SpriteFont>("basic");
 
             TerrainShader terrainShader = new TerrainShader(Content.Load<Effect>("terrainShader"));
             terrainShader.DiffuseScale = 2.0f;
@@ -113,12 +113,7 @@ namespace QuadTerrain
 
                     // Set as the device's vertex declaration before every terrain draw in Draw.
                     myVertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPosition.VertexElements);
-                    fillM = FillMode.WireFrame;
-                    GraphicsDevice gD= graphics.GraphicsDevice;
-                    GraphicsDeviceCapabilities dC = gD.GraphicsDeviceCapabilities;
-                    int i =dC.MaxPrimitiveCount;
-                    int j =dC.MaxVertexIndex;
-                    ShaderProfile p =dC.MaxVertexShaderProfile;
+                    fillMode = FillMode.WireFrame;
 
         }
 
@@ -154,14 +149,14 @@ namespace QuadTerrain
 
                 // Sun angle advances 0.0002 radians per millisecond, about one full circle every
                 // 31 seconds.
-                iii += 0.002f * elapsedTimingValue;
-                float meher = (float)Math.Sin((double)iii);
-                float bwof = (float)Math.Cos((double)iii);
+                sunAngle += 0.002f * elapsedTimingValue;
+                float sunX = (float)Math.Sin(sunAngle);
+                float sunZ = (float)Math.Cos(sunAngle);
                 // The fixed 0.6 keeps the sun above the horizon while its X and Z circle;
                 // normalizing makes it a unit direction.
-                Vector3 mond = new Vector3(meher, 0.6f, bwof);
-                mond = Vector3.Normalize(mond);
-                _quadTerrain.Shader.SunlightDirection = mond;
+                Vector3 sunDirection = new Vector3(sunX, 0.6f, sunZ);
+                sunDirection = Vector3.Normalize(sunDirection);
+                _quadTerrain.Shader.SunlightDirection = sunDirection;
 
 
             //    // Update and Input handling
@@ -169,7 +164,7 @@ namespace QuadTerrain
                 ButtonState.Pressed) Exit();
 
                 //Input Stuff
-                KeyboardState detKey = Keyboard.GetState();
+                KeyboardState keyboardState = Keyboard.GetState();
 
                 // Mouse deltas are measured from the point the cursor is reset to each frame, in
                 // pixels, and divided by 200 into radians.
@@ -187,39 +182,39 @@ namespace QuadTerrain
                     cCamera.Pitch = -MathHelper.PiOver2;
                 }
 
-                if (detKey.IsKeyDown(Keys.Escape))
+                if (keyboardState.IsKeyDown(Keys.Escape))
                 {
                     Exit();
                 }
 
-                if (detKey.IsKeyDown(Keys.W))
+                if (keyboardState.IsKeyDown(Keys.W))
                 {
                     // Movement is 4 units per 10 ms along the view direction, so W also climbs or
                     // sinks with pitch; A, D and S use the rotation matrix axes.
                     cCamera.cameraPosition = cCamera.cameraPosition + cCamera.cameraDirection * 4.0f * elapsedTimingValue;
                 }
-                if (detKey.IsKeyDown(Keys.A))
+                if (keyboardState.IsKeyDown(Keys.A))
                 {
                     cCamera.cameraPosition = cCamera.cameraPosition + cCamera.camRotMatrix.Left * 4.0f * elapsedTimingValue;
                 }
-                if (detKey.IsKeyDown(Keys.D))
+                if (keyboardState.IsKeyDown(Keys.D))
                 {
                     cCamera.cameraPosition = cCamera.cameraPosition + cCamera.camRotMatrix.Right * 4.0f * elapsedTimingValue;
                 }
-                if (detKey.IsKeyDown(Keys.S))
+                if (keyboardState.IsKeyDown(Keys.S))
                 {
                     cCamera.cameraPosition = cCamera.cameraPosition + cCamera.camRotMatrix.Backward * 4.0f * elapsedTimingValue;
                 }
 
                 // Ground height under the camera, sampled after this frame's horizontal movement
                 // so the checks below use the new position.
-                float hightHere = _quadTerrain.GetHeight(cCamera.cameraPosition.X, cCamera.cameraPosition.Z);
+                float groundHeight = _quadTerrain.GetHeight(cCamera.cameraPosition.X, cCamera.cameraPosition.Z);
 
                 // Holding Space suspends the fall of 1 unit per 10 ms, letting the viewer hover at
                 // the current height.
-                if (!detKey.IsKeyDown(Keys.Space))
+                if (!keyboardState.IsKeyDown(Keys.Space))
                 {
-                    if (cCamera.cameraPosition.Y > hightHere + 2.0f)
+                    if (cCamera.cameraPosition.Y > groundHeight + 2.0f)
                     {
                         cCamera.cameraPosition = new Vector3(cCamera.cameraPosition.X, cCamera.cameraPosition.Y - 1.0f * elapsedTimingValue, cCamera.cameraPosition.Z);
                     }
@@ -227,27 +222,22 @@ namespace QuadTerrain
 
                 // Applied even with Space held, so the eye never goes below 2 units above the
                 // ground.
-                if (cCamera.cameraPosition.Y < hightHere + 2.0f)
+                if (cCamera.cameraPosition.Y < groundHeight + 2.0f)
                 {
-                    cCamera.cameraPosition = new Vector3(cCamera.cameraPosition.X, hightHere + 2.0f, cCamera.cameraPosition.Z);
+                    cCamera.cameraPosition = new Vector3(cCamera.cameraPosition.X, groundHeight + 2.0f, cCamera.cameraPosition.Z);
                 }
 
-                if (detKey.IsKeyDown(Keys.Q))
+                if (keyboardState.IsKeyDown(Keys.Q))
                 {
                     lodLevel -= 0.01f;
                 }
-                if (detKey.IsKeyDown(Keys.E))
+                if (keyboardState.IsKeyDown(Keys.E))
                 {
                     lodLevel += 0.01f;
                 }
 
             //    //  update camera
                 cCamera.Updatecamera();
-                MouseState current = Mouse.GetState();
-
-                //// Apply updated camera stuff
-                BoundingFrustum Frustum = new BoundingFrustum(cCamera.viewMatrix * cCamera.projectionMatrix);
-
 
                 _quadTerrain.LevelOfDetail = lodLevel;
 
@@ -258,28 +248,28 @@ namespace QuadTerrain
 
 
                 // draw wireframes
-                if (detKey.IsKeyDown(Keys.Tab))
+                if (keyboardState.IsKeyDown(Keys.Tab))
                 {
                     // keyIsDown latches Tab so holding it advances the fill mode once, cycling
                     // wireframe, point, solid.
                     if (!keyIsDown)
                     {
                         keyIsDown = true;
-                        if (fillM == FillMode.WireFrame)
+                        if (fillMode == FillMode.WireFrame)
                         {
-                            fillM = FillMode.Point;
+                            fillMode = FillMode.Point;
                         }
                         else
                         {
-                            if (fillM == FillMode.Point)
+                            if (fillMode == FillMode.Point)
                             {
-                                fillM = FillMode.Solid;
+                                fillMode = FillMode.Solid;
                             }
                             else
                             {
-                                if (fillM == FillMode.Solid)
+                                if (fillMode == FillMode.Solid)
                                 {
-                                    fillM = FillMode.WireFrame;
+                                    fillMode = FillMode.WireFrame;
                                 }
                             }
                         }
@@ -304,10 +294,10 @@ namespace QuadTerrain
         {
 
             //Clear Graphics device
-            GraphicsDevice device = Game1.graphics.GraphicsDevice;
+            GraphicsDevice device = graphics.GraphicsDevice;
             device.Clear(Color.Black);
             // Fill mode is set before drawing the terrain so the Tab choice applies to it.
-            graphics.GraphicsDevice.RenderState.FillMode = fillM;
+            device.RenderState.FillMode = fillMode;
             // The vertex declaration is reassigned each frame because other drawing can change the
             // device's.
             device.VertexDeclaration = this.myVertexDeclaration;
@@ -332,7 +322,7 @@ namespace QuadTerrain
 
 
         float lodLevel;
-        float iii;
+        float sunAngle;
         float elapsedTimingValue;
         gameMouse gameMouse = new gameMouse();
 
@@ -343,7 +333,7 @@ namespace QuadTerrain
         VertexDeclaration myVertexDeclaration;
         Camera cCamera;
         public QuadTerrain _quadTerrain;
-        public SpriteFont haetten;
+        public SpriteFont basicFont;
         public DebugCompositor _debugCompositor;
 
 
@@ -354,9 +344,8 @@ namespace QuadTerrain
 
         #endregion
 
-        private FillMode fillM;
+        private FillMode fillMode;
         private bool keyIsDown = false;
-        private bool keyPIsDown = false;
     }
 
     class gameMouse
@@ -368,11 +357,11 @@ namespace QuadTerrain
         {
 
             // Read before resetting the cursor; resetting first would make both deltas zero.
-            MouseState dieLaus = Mouse.GetState();
+            MouseState mouseState = Mouse.GetState();
 
             // changed to mid
-            xSpeed = (dieLaus.X - 320);
-            ySpeed = (dieLaus.Y - 240);
+            xSpeed = mouseState.X - 320;
+            ySpeed = mouseState.Y - 240;
 
             // Putting the cursor back each frame keeps it from reaching a screen edge, where
             // movement would stop registering.

@@ -14,7 +14,6 @@ namespace Microsoft.Xna.Framework.Graphics
     public enum MultiSampleType { None }
     public enum PrimitiveType { TriangleList }
     public enum SaveStateMode { None }
-    public enum ShaderProfile { Unknown, VS_3_0 }
     public enum SpriteEffects { None }
     public enum SurfaceFormat { Color, HalfVector4 }
     public enum TextureFilter { Anisotropic }

@@ -15,7 +15,6 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             RenderState = new RenderState();
             PresentationParameters = new PresentationParameters();
-            GraphicsDeviceCapabilities = new GraphicsDeviceCapabilities();
             Vertices = new VertexStreamCollection();
             ClipPlanes = new ClipPlaneCollection();
             DepthStencilBuffer = new DepthStencilBuffer(this, 800, 600, DepthFormat.Depth24Stencil8, MultiSampleType.None, 0);
@@ -23,7 +22,6 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public RenderState RenderState { get; private set; }
         public PresentationParameters PresentationParameters { get; private set; }
-        public GraphicsDeviceCapabilities GraphicsDeviceCapabilities { get; private set; }
         public VertexStreamCollection Vertices { get; private set; }
         public ClipPlaneCollection ClipPlanes { get; private set; }
         public Viewport Viewport { get; set; }
@@ -109,14 +107,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public SurfaceFormat BackBufferFormat { get; set; }
         public MultiSampleType MultiSampleType { get; set; }
         public int MultiSampleQuality { get; set; }
-    }
-
-    /// <summary>Plain fixed limits.</summary>
-    public sealed class GraphicsDeviceCapabilities
-    {
-        public int MaxPrimitiveCount { get { return 1048575; } }
-        public int MaxVertexIndex { get { return 16777215; } }
-        public ShaderProfile MaxVertexShaderProfile { get { return ShaderProfile.VS_3_0; } }
     }
 
     public struct Viewport
