@@ -16,12 +16,12 @@ namespace Firefly.Collections
 			ISpatial2DNode objectB = nodeB as ISpatial2DNode;
 		
 			// Order the things closest to the camera first
-			int weaponDepth = objectA.DistanceFromCamera.CompareTo(objectB.DistanceFromCamera);		
+			int comparison = objectA.DistanceFromCamera.CompareTo(objectB.DistanceFromCamera);		
 			
 			// CompareTo's result is reduced to -1, 0 or 1.
-			if (weaponDepth < 0)
+			if (comparison < 0)
 				return -1;
-			else if (weaponDepth <= 0)
+			else if (comparison <= 0)
 				return 0;
 
 			return 1;

@@ -154,9 +154,8 @@ namespace Firefly.SceneManagement
                 zone.Load(zoneElement);
                 this.Add(zone);
             }
-            catch (Exception x)
+            catch (Exception)
             {
-                string er = x.Message;
             }
         }
 

@@ -379,12 +379,12 @@ namespace Firefly.Entities.Terrain.GeoMipMap
 
                                 // The Hx bound keeps a run from reaching the last two quad
                                 // columns, so an open run is flushed before the row's edge quads.
-                                bool house = lastNormal == hsqrtTestNormal && lastNormal == hsqrt2TestNormal &&
+                                bool followsSlope = lastNormal == hsqrtTestNormal && lastNormal == hsqrt2TestNormal &&
                                     p3 == cross && p4 == cross2 && Hx < (int)Position.X + ((ScaleFactor - 1) - Step *2);
                                 bool split = (lastNormal == hsqrtTestNormal && lastNormal == hsqrt2TestNormal &&
                                     Single.IsNaN(cross.Z) && p3.X == 1.0f && p4.X == 1.0f && Hx < (int)Position.X + ((ScaleFactor - 1) - Step *2));
 
-                                if ( house || split)
+                                if ( followsSlope || split)
                                 {
                                     // Quads inside a run emit nothing; only the run's start column
                                     // is recorded.
