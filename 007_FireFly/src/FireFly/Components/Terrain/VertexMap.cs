@@ -65,24 +65,24 @@ namespace Firefly.Components.Terrain
 
         private void GenerateVertexPositions(int width, int height, int verticalScale, int horizontalScale, ref float[,] heightStore)
         {
-            int a1, a2, a3, a4;
+            int topLeft, bottomRight, bottomLeft, topRight;
             for (int z = 0; z < height; z++)
             {
                 for (int x = 0; x < width; x++)
                 {
-                    // Tile index (column + row * tiles per side) of each cell corner: a4 at (x,
-                    // z), a2 at (x + 1, z), a1 at (x, z + 1), a3 at (x + 1, z + 1). With width 257
-                    // and 8 tiles, x = 32 gives a4 column 0 and a2 column 1, so that sample sits
-                    // on a shared edge.
-                    a3 = (int)(Math.Floor((float)(x + 1) / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)(z + 1) / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
-                    a2 = (int)(Math.Floor((float)(x + 1) / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)z / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
-                    a1 = (int)(Math.Floor((float)x / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)(z + 1) / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
-                    a4 = (int)(Math.Floor((float)x / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)z / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
+                    // Tile index (column + row * tiles per side) of each cell corner: topRight at
+                    // (x, z), bottomRight at (x + 1, z), topLeft at (x, z + 1), bottomLeft at
+                    // (x + 1, z + 1). With width 257 and 8 tiles, x = 32 gives topRight column 0
+                    // and bottomRight column 1, so that sample sits on a shared edge.
+                    bottomLeft = (int)(Math.Floor((float)(x + 1) / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)(z + 1) / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
+                    bottomRight = (int)(Math.Floor((float)(x + 1) / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)z / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
+                    topLeft = (int)(Math.Floor((float)x / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)(z + 1) / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
+                    topRight = (int)(Math.Floor((float)x / (float)width * _sqrtNumberOfVertexBuffers) + Math.Floor((float)z / (float)width * _sqrtNumberOfVertexBuffers) * _sqrtNumberOfVertexBuffers);
 
                     for (int j = 0; j < Count; j++)
                     {
 
-                        if (a3 == j)
+                        if (bottomLeft == j)
                         {
                             // Rows are strided by BufferSize. This test keeps the last column,
                             // whose x + 1 falls past the final tile column, from wrapping into the
@@ -92,16 +92,16 @@ namespace Firefly.Components.Terrain
                                 Verticies[j + 1][(x % (BufferSize - 1)) + (z % (BufferSize - 1)) * BufferSize].Position = new Vector3(x * horizontalScale, heightStore[x, z] * verticalScale, z * horizontalScale);
                             }
                         }
-                        else if (a4 == j)
+                        else if (topRight == j)
                         {
                             // Adding BufferSize - 1 puts a shared edge sample in the last column
                             // or row of the tile ending there; the neighbouring tile stores it at
                             // column or row 0.
-                            if (a1 == j)
+                            if (topLeft == j)
                             {
                                 Verticies[j + 1][(x % (BufferSize - 1)) + (BufferSize - 1) + (z % (BufferSize - 1)) * BufferSize].Position = new Vector3(x * horizontalScale, heightStore[x, z] * verticalScale, z * horizontalScale);
                             }
-                            else if (a2 == j)
+                            else if (bottomRight == j)
                             {
                                 Verticies[j + 1][(x % (BufferSize - 1)) + ((z % (BufferSize - 1)) + (BufferSize - 1)) * BufferSize].Position = new Vector3(x * horizontalScale, heightStore[x, z] * verticalScale, z * horizontalScale);
                             }
@@ -112,11 +112,11 @@ namespace Firefly.Components.Terrain
                         }
                         else
                         {
-                            if (a1 == j && z < height - 1)
+                            if (topLeft == j && z < height - 1)
                             {
                                 Verticies[j + 1][(x % (BufferSize - 1)) + (BufferSize - 1) + (z % (BufferSize - 1)) * BufferSize].Position = new Vector3(x * horizontalScale, heightStore[x, z] * verticalScale, z * horizontalScale);
                             }
-                            if (a2 == j && x < height - 1)
+                            if (bottomRight == j && x < height - 1)
                             {
                                 Verticies[j + 1][(x % (BufferSize - 1)) + ((z % (BufferSize - 1)) + (BufferSize - 1)) * BufferSize].Position = new Vector3(x * horizontalScale, heightStore[x, z] * verticalScale, z * horizontalScale);
                             }
