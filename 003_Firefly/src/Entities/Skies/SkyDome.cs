@@ -405,9 +405,8 @@ namespace Firefly.Entities.Skies
             float attenuationFactor = 0.04608365822050f * turbidity - 0.04586025928522f;
             double zenithAngle = theta + Math.PI;
             float cosZenithAngle = (float)Math.Cos(zenithAngle);
-            double radians = theta / Math.PI * 180;
-            double pow1 = Math.Pow(93.885 - radians, -1.253);
-            float extinction = (float)pow1;
+            double degrees = theta / Math.PI * 180;
+            float extinction = (float)Math.Pow(93.885 - degrees, -1.253);
             float divisor = 1f / (cosZenithAngle + 0.15f * extinction);
             float redScatteringCoefficient = 1.3f;
             float[] components = new float[3];

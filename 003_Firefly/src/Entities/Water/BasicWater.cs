@@ -223,10 +223,10 @@ namespace Firefly.Entities.Water
 
             // Mirror matrix across the world-space water plane, handed to the reflection delegate
             // to draw the scene upside down.
-            Matrix temp = Matrix.CreateReflection(new Plane(worldSpacePlane));
+            Matrix reflectionMatrix = Matrix.CreateReflection(new Plane(worldSpacePlane));
 
             if (ReflectionDelegate != null)
-                ReflectionDelegate(gameTime, temp);
+                ReflectionDelegate(gameTime, reflectionMatrix);
 
             // Restores XNA's default cull mode after the mirrored pass, whatever state the
             // delegate left behind.
