@@ -1,4 +1,4 @@
-// 007 has a class named Firefly.ExtensionMethods, so 004's namespace comes through an alias.
+// 007_FireFly has a class named Firefly.ExtensionMethods, so the library's namespace comes through an alias.
 extern alias extensions;
 using System.Net;
 using extensions::Firefly.ExtensionMethods;

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Firefly.Tests
 {
-    /// <summary>008_QuadTerrain's Game1, driven through the stand-in's input script.</summary>
+    /// <summary>QuadTerrain's Game1, driven through the stand-in's input script.</summary>
     public class OlderTerrainViewerTests
     {
         /// <summary>Game1, recording its camera after every update.</summary>

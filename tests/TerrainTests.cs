@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Firefly.Tests
 {
-    // Inside this namespace, before 008's namespace of the same name.
+    // Inside this namespace, before QuadTerrain's namespace of the same name.
     using QuadTerrain = FireFly.Components.TerrainComponent.QuadTerrain;
 
     public class TerrainTests

@@ -8,10 +8,10 @@ using Xunit;
 
 namespace Firefly.Tests
 {
-    // Inside this namespace, before 008's namespace of the same name.
+    // Inside this namespace, before QuadTerrain's namespace of the same name.
     using QuadTerrain = FireFly.Components.TerrainComponent.QuadTerrain;
 
-    /// <summary>001_Test's Game1, driven through the stand-in's input script.</summary>
+    /// <summary>Test's Game1, driven through the stand-in's input script.</summary>
     public class TerrainViewerTests
     {
         /// <summary>Game1, recording the camera and the sun after every update.</summary>

@@ -23,7 +23,7 @@ using Xunit;
 
 namespace Firefly.Tests
 {
-    /// <summary>Starts the engine as 009 does, so its content, device and services are there.</summary>
+    /// <summary>Starts the engine as SceneManagerTest does, so its content, device and services are there.</summary>
     public class EngineFixture
     {
         public EngineFixture()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Firefly.Tests
 {
-    /// <summary>009's TestGame, started as the README says: TestScene.xml in the working directory.</summary>
+    /// <summary>SceneManagerTest's TestGame, started as the README says: TestScene.xml in the working directory.</summary>
     public class SceneManagerTestTests
     {
         public SceneManagerTestTests()
