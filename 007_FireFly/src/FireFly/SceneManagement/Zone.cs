@@ -319,26 +319,26 @@ namespace Firefly.SceneManagement
 			yScale = int.Parse(terrain.Element("YScale").Value);
 
 			XElement shader = terrain.Element("Shader");
-			TerrainShader tshader = new TerrainShader(Game.Content.Load<Effect>(shader.Element("Effect").Value));
-			tshader.BlendTexture = Game.Content.Load<Texture2D>(shader.Element("BlendTexture").Value);
-			tshader.DetailTexture = Game.Content.Load<Texture2D>(shader.Element("DetailTexture").Value);
-			tshader.RedTexture = Game.Content.Load<Texture2D>(shader.Element("RedTexture").Value);
-			tshader.BlueTexture = Game.Content.Load<Texture2D>(shader.Element("BlueTexture").Value);
-			tshader.GreenTexture = Game.Content.Load<Texture2D>(shader.Element("GreenTexture").Value);
-			tshader.BaseTexture = Game.Content.Load<Texture2D>(shader.Element("BlackTexture").Value);
+			TerrainShader terrainShader = new TerrainShader(Game.Content.Load<Effect>(shader.Element("Effect").Value));
+			terrainShader.BlendTexture = Game.Content.Load<Texture2D>(shader.Element("BlendTexture").Value);
+			terrainShader.DetailTexture = Game.Content.Load<Texture2D>(shader.Element("DetailTexture").Value);
+			terrainShader.RedTexture = Game.Content.Load<Texture2D>(shader.Element("RedTexture").Value);
+			terrainShader.BlueTexture = Game.Content.Load<Texture2D>(shader.Element("BlueTexture").Value);
+			terrainShader.GreenTexture = Game.Content.Load<Texture2D>(shader.Element("GreenTexture").Value);
+			terrainShader.BaseTexture = Game.Content.Load<Texture2D>(shader.Element("BlackTexture").Value);
 
 			// Sunlight values are "x,y,z" strings. Anything without exactly three parts becomes
 			// Vector3.Zero instead of failing.
-			tshader.SunlightDirection = new Vector3().Parse(shader.Element("SunlightDirection").Value);
-			tshader.SunlightColor = new Vector3().Parse(shader.Element("SunlightColor").Value);
+			terrainShader.SunlightDirection = new Vector3().Parse(shader.Element("SunlightDirection").Value);
+			terrainShader.SunlightColor = new Vector3().Parse(shader.Element("SunlightColor").Value);
 			// float.Parse uses the current culture's number format.
-			tshader.DiffuseScale = float.Parse(shader.Element("DiffuseScale").Value);
-			tshader.DetailScale = float.Parse(shader.Element("DetailScale").Value);
-			tshader.DetailMapStrength = float.Parse(shader.Element("DetailMapStrength").Value);
+			terrainShader.DiffuseScale = float.Parse(shader.Element("DiffuseScale").Value);
+			terrainShader.DetailScale = float.Parse(shader.Element("DetailScale").Value);
+			terrainShader.DetailMapStrength = float.Parse(shader.Element("DetailMapStrength").Value);
 
 			// ActiveCamera is read once, here, so the scene and its camera must be set before
 			// Load. The terrain keeps this camera.
-			this.Terrain = new GeoMipMapTerrain(this.Game, this.Scene.ActiveCamera, tshader,
+			this.Terrain = new GeoMipMapTerrain(this.Game, this.Scene.ActiveCamera, terrainShader,
 				terrain.Element("HeightMap").Value, patchSize,
 				vertexBufferSize, xzScale, yScale);
 			(this.Terrain as GeoMipMapTerrain).LoadContent();

@@ -22,7 +22,7 @@ namespace Firefly.Entities.Terrain {
                 for (int row = 0; row < width; row++) {
                     Vector3 rowNormal = Vector3.Zero;
                     Vector3 colNormal = Vector3.Zero;
-                    Vector3 normalData2 = new Vector3();
+                    Vector3 normal = new Vector3();
                     // Only interior cells have neighbours on both sides; edge cells would index
                     // outside heightStore, so they get a flat up normal instead.
                     if (row > 0 && col > 0 && row < width - 1 && col < height - 1) {
@@ -31,25 +31,25 @@ namespace Firefly.Entities.Terrain {
                         // (4-2)/2*3 = 3.
                         rowNormal = new Vector3( ( heightStore[row - 1, col] - heightStore[row + 1, col] ) / 2 * verticalScale, 0, (float)horizontalScale );
                         colNormal = new Vector3( 0, ( heightStore[row, col - 1] - heightStore[row, col + 1] ) / 2 * verticalScale, (float)horizontalScale );
-                        normalData2 = rowNormal + colNormal;
-                        normalData2.Normalize();
+                        normal = rowNormal + colNormal;
+                        normal.Normalize();
 
                         // Maps each component from [-1,1] to [0,1] so it fits a Color channel; -1
                         // becomes 0, 0 becomes 0.5.
-                        Vector3 normalData2Temp = new Vector3( (normalData2.X + 1) / 2, ( normalData2.Y + 1 ) / 2, ( normalData2.Z + 1 ) / 2 );
+                        Vector3 normalColor = new Vector3( (normal.X + 1) / 2, ( normal.Y + 1 ) / 2, ( normal.Z + 1 ) / 2 );
                         // Row-major texture layout: row is the x index and col the y index, so the
                         // flat index is row + col * width.
-                        normalData[( row + ( col * width ) )] = new Color( normalData2Temp );
+                        normalData[( row + ( col * width ) )] = new Color( normalColor );
                     } else {
                         rowNormal = new Vector3( 0, 0, (float)horizontalScale );// Up
                         colNormal = new Vector3( 0, 0, (float)horizontalScale );// Up
-                        normalData2 = rowNormal + colNormal;
-                        normalData2.Normalize();
-                        Vector3 normalData2Temp = new Vector3( ( normalData2.X + 1 ) / 2, ( normalData2.Y + 1 ) / 2, ( normalData2.Z + 1 ) / 2 );
-                        normalData[( row + ( col * width ) )] = new Color( normalData2Temp );
+                        normal = rowNormal + colNormal;
+                        normal.Normalize();
+                        Vector3 normalColor = new Vector3( ( normal.X + 1 ) / 2, ( normal.Y + 1 ) / 2, ( normal.Z + 1 ) / 2 );
+                        normalData[( row + ( col * width ) )] = new Color( normalColor );
                     }
 
-                    NormalStore[row, col] = normalData2;
+                    NormalStore[row, col] = normal;
                 }
             GenerateNormalTexture( ref normalData );
         }

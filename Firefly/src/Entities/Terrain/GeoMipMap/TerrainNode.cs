@@ -153,7 +153,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                         //Let's no check the outter edge, as we can't make a triangle from them
                         if (Hy < HorizontalWidth - Step && Hx < HorizontalDepth - Step)
                         {
-                            var cornerstone = false;
+                            var valid = false;
                             var stitched = false;
 
                             // Tile-local vertex index: column (Hx - xOffset) plus row (Hy -
@@ -173,17 +173,17 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 // Stitched edges skip every second vertex so they match a
                                 // neighbour with twice the Step. Only quads at an even multiple of
                                 // Step * 2 emit, and each emits a fan covering itself and the next
-                                // quad. The odd quad emits nothing, because cornerstone stays
+                                // quad. The odd quad emits nothing, because valid stays
                                 // false.
                                 if(Hx <= (int)Position.X)
                                 {
                                     if (i == STITCH_LEFT || i == STITCH_LEFTDOWN || i == STITCH_LEFTUP)
                                     {
-                                        // A stitched edge clears any cornerstone set by an earlier
+                                        // A stitched edge clears any valid set by an earlier
                                         // edge test for this quad, whether or not this quad emits a
                                         // fan. That way a corner quad handled by a stitched edge is
                                         // not also drawn as a regular quad.
-                                        cornerstone = false;
+                                        valid = false;
                                         stitched = true;
                                         if (Hy % (Step * _stitchingFactor) == 0)
                                         {
@@ -218,7 +218,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     {
                                         // Edge not stitched in this variant, so the quad is drawn
                                         // normally unless another edge stitched it.
-                                        cornerstone = !stitched;
+                                        valid = !stitched;
                                     }
                                 }
                                 #endregion
@@ -230,7 +230,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (i == STITCH_RIGHTUP || i == STITCH_RIGHTDOWN || i == STITCH_RIGHT)
                                     {
-                                        cornerstone = false;
+                                        valid = false;
                                         stitched = true;
                                         if (Hy % (Step * _stitchingFactor) == 0)
                                         {
@@ -256,7 +256,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = !stitched;
+                                        valid = !stitched;
                                     }
                                 }
                                 #endregion
@@ -267,7 +267,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (i == STITCH_RIGHTDOWN || i == STITCH_LEFTDOWN || i == STITCH_DOWN)
                                     {
-                                        cornerstone = false;
+                                        valid = false;
                                         stitched = true;
                                         if (Hx % (Step * _stitchingFactor) == 0)
                                         {
@@ -293,7 +293,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = !stitched;
+                                        valid = !stitched;
                                     }
 
                                 }
@@ -305,7 +305,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     if (i == STITCH_LEFTUP || i == STITCH_UP || i == STITCH_RIGHTUP)
                                     {
 
-                                        cornerstone = false;
+                                        valid = false;
                                         stitched = true;
                                         if(Hx % (Step * _stitchingFactor) == 0)
 
@@ -332,7 +332,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                     }
                                     else
                                     {
-                                        cornerstone = !stitched;
+                                        valid = !stitched;
                                     }
                                 }
                                 #endregion
@@ -343,7 +343,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                                 {
                                     if (Hx != (int)Position.X + ((ScaleFactor - 1) - Step) && Hy != (int)Position.Y + ((ScaleFactor - 1) - Step))
                                     {
-                                        cornerstone = true;
+                                        valid = true;
                                     }
 
                                 }
@@ -353,7 +353,7 @@ namespace Firefly.Entities.Terrain.GeoMipMap
                             // Regular quad drawing with flat-run merging. A quad joins a run when
                             // the normals at both its left corners equal lastNormal and its bottom
                             // and top edges point the same way as the normal's cross with Z.
-                            if (cornerstone)
+                            if (valid)
                             {
                                 Vector3 hsqrtTestNormal = normalStore[Hx, Hy];
                                 Vector3 hsqrt2TestNormal = normalStore[Hx, Hy + Step];
