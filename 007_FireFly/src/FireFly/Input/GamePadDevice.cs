@@ -133,7 +133,7 @@ namespace Firefly.Input
             return ButtonState.Released;
         }
 
-        private static Vector2 ResolveThumpStickState(GamePadState state, GamePadThumbStick thumbStick)
+        private static Vector2 ResolveThumbStickState(GamePadState state, GamePadThumbStick thumbStick)
         {
             switch (thumbStick)
             {
@@ -217,7 +217,7 @@ namespace Firefly.Input
                             }
                         case MapType.GamePadThumbStickMap:
                             {
-                                (map.State as IFireflyVector2State).Value = GamePadDevice.ResolveThumpStickState(state, (map as GamePadThumbStickMap).ThumbStick);
+                                (map.State as IFireflyVector2State).Value = GamePadDevice.ResolveThumbStickState(state, (map as GamePadThumbStickMap).ThumbStick);
                                 break;
                             }
                         case MapType.GamePadTriggerMap:
